@@ -1,10 +1,9 @@
-using FirebirdSql.Data.Firebird;
+using FirebirdSql.Data.FirebirdClient;
 
 using System.Data.SqlClient;
 using System.Data.OracleClient;
 using System.Data.OleDb;
 
-using JalvaTec.Core.CMF;
 
 namespace JalvaTec.Core.DataAccess
 {

@@ -2,7 +2,7 @@ namespace JalvaTec.Core.DataAccess
 {
 	using System;
 	using System.Data;
-	using FirebirdSql.Data.Firebird;
+	using FirebirdSql.Data.FirebirdClient;
 
 	internal class FirebirdProvider : DataBaseProvider
 	{

@@ -4,7 +4,6 @@ using System.Threading;
 using JalvaTec.Core.ConfigurationFiles;
 using JalvaTec.Core.DataAccess;
 using JalvaTec.Core.Globalization.Manager;
-using JalvaTec.Core.Documentation;
 
 namespace JalvaTec.Core.Globalization
 {

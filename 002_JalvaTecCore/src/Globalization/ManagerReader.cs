@@ -6,7 +6,6 @@ using System.Data;
 using JalvaTec.Core.Exceptions;
 using JalvaTec.Core.Globalization.Manager;
 using JalvaTec.Core.Logs;
-using JalvaTec.Core.Documentation;
 
 namespace JalvaTec.Core.Globalization
 {

@@ -5,7 +5,6 @@ using System.IO;
 using JalvaTec.Core.Exceptions;
 using JalvaTec.Core.Globalization;
 using JalvaTec.Core.Logs;
-using JalvaTec.Core.Documentation;
 
 namespace JalvaTec.Core.Globalization
 {

@@ -8,6 +8,10 @@ namespace JalvaTec.Core.Logs
 		Low = 1,
 		Middle = 2,
 		High = 3,
-		Critical = 4
+		Critical = 4,
+		/// <summary>Level given to events that the library's own code registers.</summary>
+		Core = 5,
+		/// <summary>Level given to events registered through the globalization manager.</summary>
+		Logging = 6
 	}
 }

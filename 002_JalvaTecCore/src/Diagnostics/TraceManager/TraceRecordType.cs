@@ -1,4 +1,3 @@
-using JalvaTec.Core.Xml.Serialization;
 
 namespace JalvaTec.Core.Diagnostics.TraceManager
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using JalvaTec.Core.Loggers;
 using JalvaTec.Core.Logs;
 
 namespace JalvaTec.Core.Globalization.Manager

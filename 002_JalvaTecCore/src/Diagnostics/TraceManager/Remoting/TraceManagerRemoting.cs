@@ -6,12 +6,6 @@ using System.Runtime.Remoting.Channels.Tcp;
 
 namespace JalvaTec.Core.Diagnostics.TraceManager.Remoting
 {
-    public interface ITraceRemoting
-    {
-        void SendTraceRecord(string recordString);
-        bool TestConnection();
-    }
-
     internal class TraceRemoting : MarshalByRefObject, ITraceRemoting
     {
         private TraceRemotingServer _profilerServer;
