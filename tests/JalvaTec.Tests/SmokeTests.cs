@@ -1,4 +1,4 @@
-using JalvaTec.Core.Logs;
+using JalvaTec.Core.Globalization;
 using Xunit;
 
 namespace JalvaTec.Tests
@@ -6,6 +6,6 @@ namespace JalvaTec.Tests
     public class SmokeTests
     {
         [Fact]
-        public void LibraryLoads() => Assert.Equal(4, (int)LogLevel.Critical);
+        public void ReadsNeutralString() => Assert.Equal("Carregando...", ResourceHelper.GetString("GPVLoading"));
     }
 }

@@ -23,7 +23,7 @@ namespace JalvaTec.Core.Globalization
             int pos = codebase.LastIndexOf("/");
             if (pos > 0)
             {
-                codebase = codebase.Substring(8, pos - 8).Replace('/', '\\') + "\\Resources";
+                codebase = Path.Combine(Path.GetDirectoryName(new Uri(codebase).LocalPath), "Resources");
                 if (!Directory.Exists(codebase))
                 {
                     // A missing folder is only logged; reads then return null and show as missing
