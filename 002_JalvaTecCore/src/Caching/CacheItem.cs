@@ -376,22 +376,18 @@ namespace JalvaTec.Core.Caching
             {
                 if (!_inMemoryWeakCache.ContainsKey(key))
                 {
-                    CacheItem<TKey, TData> item = new CacheItem<TKey, TData>(key, data);
                     // The second argument, true, makes this a long weak reference that tracks the
-                    // item through finalization. The cache itself never keeps the item alive.
-                    _inMemoryWeakCache[key] = new WeakReference(item, true);
+                    // data through finalization: the entry lives as long as its data does.
+                    _inMemoryWeakCache[key] = new WeakReference(data, true);
                 }
                 else if (!_inMemoryWeakCache[key].IsAlive)
                 {
-                    CacheItem<TKey, TData> item = new CacheItem<TKey, TData>(key, data);
                     _inMemoryWeakCache.Remove(key);
-                    _inMemoryWeakCache[key] = new WeakReference(item, true);
+                    _inMemoryWeakCache[key] = new WeakReference(data, true);
                 }
                 else
                 {
-                    CacheItem<TKey, TData> existing = _inMemoryWeakCache[key].Target as CacheItem<TKey, TData>;
-                    if (existing != null)
-                        data = existing.Data;
+                    data = (TData)_inMemoryWeakCache[key].Target;
                 }
             }
         }
@@ -423,7 +419,7 @@ namespace JalvaTec.Core.Caching
             // IsAlive and Target are read separately, so the item can be collected in between and
             // the cast then returns null.
             if (reference.IsAlive)
-                return ((CacheItem<TKey, TData>)reference.Target).Data;
+                return (TData)reference.Target;
             else
                 throw new KeyNotFoundException();
         }
@@ -478,7 +474,7 @@ namespace JalvaTec.Core.Caching
                 {
                     // The item may be collected between the IsAlive check in ContainsKey and this
                     // read of Target.
-                    data = ((CacheItem<TKey, TData>)_inMemoryWeakCache[key].Target).Data;
+                    data = (TData)_inMemoryWeakCache[key].Target;
                     return true;
                 }
                 else
@@ -500,7 +496,7 @@ namespace JalvaTec.Core.Caching
             {
                 WeakReference weakReference = _inMemoryWeakCache[key];
                 if (weakReference.IsAlive)
-                    return ((CacheItem<TKey, TData>)weakReference.Target).Data;
+                    return (TData)weakReference.Target;
                 else
                     throw new KeyNotFoundException();
             }
@@ -516,7 +512,7 @@ namespace JalvaTec.Core.Caching
         /// <returns></returns>
         public override IEnumerator<CacheItem<TKey, TData>> GetEnumerator()
         {
-            return new Enumerator(_inMemoryWeakCache.Values.GetEnumerator());
+            return new Enumerator(_inMemoryWeakCache.GetEnumerator());
         }
         #region Implementação Enumerator
 
@@ -525,9 +521,9 @@ namespace JalvaTec.Core.Caching
         /// </summary>
         public class Enumerator : IEnumerator<CacheItem<TKey, TData>>
         {
-            private IEnumerator<WeakReference> _rowsEnumerator;
+            private IEnumerator<KeyValuePair<TKey, WeakReference>> _rowsEnumerator;
 
-            public Enumerator(IEnumerator<WeakReference> rowsEnumerator)
+            public Enumerator(IEnumerator<KeyValuePair<TKey, WeakReference>> rowsEnumerator)
             {
                 _rowsEnumerator = rowsEnumerator;
             }
@@ -540,8 +536,8 @@ namespace JalvaTec.Core.Caching
                 get
                 {
                     //Recupar
-                    CacheItem<TKey, TData> item = _rowsEnumerator.Current.Target as CacheItem<TKey, TData>;
-                    return item;
+                    object data = _rowsEnumerator.Current.Value.Target;
+                    return data == null ? null : new CacheItem<TKey, TData>(_rowsEnumerator.Current.Key, (TData)data);
                 }
             }
 
