@@ -41,7 +41,7 @@ namespace JalvaTec.Core.ConfigurationDocument
 					// spaces, but SetValue matches it exactly. A key that differs only in case can
 					// therefore be found here yet added again as a new column by SetValue.
 					if (dc.Caption.ToLower()==key.Trim().ToLower()) 
-						return dsXmlDoc.Tables[0].Rows[0][key].ToString();
+						return dsXmlDoc.Tables[0].Rows[0][dc].ToString();
 				}
 				
 				//Se o caption não existe, força a criação. 
