@@ -52,6 +52,12 @@ namespace JalvaTec.Core.Globalization.Manager
 						ResourcesCultureDataset changes = (ResourcesCultureDataset)resources.GetChanges();
 						string message = string.Empty;
 
+						// Null when nothing was added, changed or deleted: there is nothing to save.
+						if (changes == null)
+						{
+								return;
+						}
+
 						foreach (ResourcesCultureDataset.ResourceCultureConceptRow cRow in changes.ResourceCultureConcept.Rows)
 						{
 								// Each row is saved in its own try block. A failing row shows its
@@ -61,9 +67,16 @@ namespace JalvaTec.Core.Globalization.Manager
 								{
 										int updatedResourceID = this.UpdateResourcesDataBase(cRow.ResourcesRow, namespaceID, namespacesList);
 
-										// A value other than -1 means the parent row was inserted
-										// or removed. That value is copied onto the Resources row
-										// with the same key in the change set.
+										// A deleted row's resource was just removed with its culture texts: nothing
+										// is left to write for it.
+										if (cRow.RowState == DataRowState.Deleted)
+										{
+												continue;
+										}
+
+										// A value other than -1 means the parent row was inserted.
+										// That value is copied onto the Resources row with the same
+										// key in the change set.
 										if (updatedResourceID != -1)
 										{
 												changes.Resources.Select("ResourceKey = '" + cRow.ResourcesRow.ResourceKey + "'")[0]["ResourceID"] = updatedResourceID;
@@ -79,9 +92,9 @@ namespace JalvaTec.Core.Globalization.Manager
 										}
 
 										// Culture text is written when the child row itself was
-										// modified, or when its parent resource was just inserted
-										// or removed. An Added child whose parent was not Added or
-										// Deleted skips this write.
+										// modified, or when its parent resource was just inserted.
+										// An Added child whose parent was not Added skips this
+										// write.
 										if (cRow.RowState == DataRowState.Modified || updatedResourceID != -1)
 										{
 
@@ -110,6 +123,13 @@ namespace JalvaTec.Core.Globalization.Manager
 								try
 								{
 										int updatedResourceID = UpdateResourcesDataBase(sRow.ResourcesRow, namespaceID, namespacesList);
+
+										// A deleted row's resource was just removed with its culture texts: nothing
+										// is left to write for it.
+										if (sRow.RowState == DataRowState.Deleted)
+										{
+												continue;
+										}
 
 										if (updatedResourceID != -1)
 										{
@@ -148,6 +168,13 @@ namespace JalvaTec.Core.Globalization.Manager
 								try
 								{
 										int updatedResourceID = this.UpdateResourcesDataBase( eRow.ResourcesRow, namespaceID, namespacesList);
+
+										// A deleted row's resource was just removed with its culture texts: nothing
+										// is left to write for it.
+										if (eRow.RowState == DataRowState.Deleted)
+										{
+												continue;
+										}
 
 										if (updatedResourceID != -1)
 										{

@@ -520,8 +520,9 @@ namespace JalvaTec.Core.Globalization.Manager
         public void UpdateAll(string namespacesList)
         {
             // This uses only the neutral entry already in the cache. ResourcesNeutral must have
-            // been read first, otherwise null is passed to the store.
-            _globalizationStore.UpdateResources((ResourcesCultureDataset)_resourcesCultures[_neutralCulture.Name], _neutralCulture, Convert.ToInt32(GlobalizationSettings.ManagerNamespaceID), namespacesList);
+            // been read first, otherwise null is passed to the store. The namespace is the one
+            // this manager was built for.
+            _globalizationStore.UpdateResources((ResourcesCultureDataset)_resourcesCultures[_neutralCulture.Name], _neutralCulture, _namespaceID, namespacesList);
         }
 
         /// <summary>

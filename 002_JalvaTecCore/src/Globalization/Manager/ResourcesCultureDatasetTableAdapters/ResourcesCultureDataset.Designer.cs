@@ -89,8 +89,9 @@ namespace JalvaTec.Core.Globalization.Manager {
                 set { this["ResourceID"] = value; }
             }
 
+            /// <summary>A deleted row reaches its parent through its original values.</summary>
             public ResourcesRow ResourcesRow {
-                get { return (ResourcesRow)this.GetParentRow("FK_Resources_" + this.Table.TableName); }
+                get { return (ResourcesRow)this.GetParentRow("FK_Resources_" + this.Table.TableName, this.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default); }
             }
         }
 
@@ -104,8 +105,9 @@ namespace JalvaTec.Core.Globalization.Manager {
             public ResourcesRow(DataRowBuilder builder) : base(builder) {
             }
 
+            /// <summary>A deleted row gives its original ID (the one to remove).</summary>
             public int ResourceID {
-                get { return (int)this["ResourceID"]; }
+                get { return (int)this["ResourceID", this.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default]; }
                 set { this["ResourceID"] = value; }
             }
 
