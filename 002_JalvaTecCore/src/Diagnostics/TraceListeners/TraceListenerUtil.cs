@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Web;
 using System.Reflection;
 using System.Threading;
@@ -65,11 +66,11 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
         public static string GetFormatedMessage(string message, bool addEntryAssemblyName)
         {
             if (addEntryAssemblyName)
-                return DateTime.Now.ToLongTimeString() + "." + DateTime.Now.Millisecond.ToString("000") + ";" +
+                return DateTime.Now.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + ";" +
                        Process.GetCurrentProcess().Id.ToString() + ";" + Thread.CurrentThread.ManagedThreadId.ToString() + "; " +
                        EntryAssemblyName + "; " + message;
             else
-                return DateTime.Now.ToLongTimeString() + "." + DateTime.Now.Millisecond.ToString("000") + ";" +
+                return DateTime.Now.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + ";" +
                        Process.GetCurrentProcess().Id.ToString() + ";" + Thread.CurrentThread.ManagedThreadId.ToString() + "; ; " +
                        message;
         }

@@ -92,7 +92,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager
 
                     StringBuilder stringRecord = new StringBuilder();
 
-                    stringRecord.Append(record.DateTime.ToLongTimeString() + "." + record.DateTime.Millisecond.ToString("000") + ";");
+                    stringRecord.Append(record.DateTime.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + ";");
                     stringRecord.Append(record.ProcessID + ";");
                     stringRecord.Append(record.ThreadID + "; ");
                     stringRecord.Append(record.EntryAssemblyName + "; ");
@@ -346,7 +346,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager
                 _dateTime = DateTime.ParseExact(items[0], "HH:mm:ss.fff", new CultureInfo("pt-BR", true));
                 _processID = int.Parse(items[1]);
                 _threadID = int.Parse(items[2]);
-                _entryAssemblyName = items[3];
+                _entryAssemblyName = items[3].Trim();
 
                 if (items[4].Trim().StartsWith("Trace."))
                 {
@@ -368,7 +368,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager
                     _recordType = TraceRecordType.SystemTrace;
                     this.Message = items[4].Trim();
                     for (int iWord = 5; iWord < items.Length; iWord++)
-                        this.Message += items[iWord].Trim();
+                        this.Message += ";" + items[iWord].Trim();
 
                 }
             }
