@@ -32,6 +32,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
         private Thread _threadBackground;
         private Queue<string> _bufferOut;
         private EventWaitHandle _eventNewItemBuffer;
+        private volatile bool _closingBackground;
 
         /// <summary>
         /// Cria uma nova instancia de UDPTraceListener sem definir o destino UDP.
@@ -152,10 +153,10 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
 
         private void InitializeAttributes()
         {
-            // The default port is applied after AddressHost, so a port given inside AddressHost is
-            // overwritten by PortHost or its default.
-            AddressHost = GetAttributeValue<string>("AddressHost", "127.0.0.1");
-            PortHost = GetAttributeValue<int>("PortHost", DefaultPortHost);
+            // Host and port already given (constructor, "host:port" or setters) are kept unless the
+            // config attributes name others.
+            AddressHost = GetAttributeValue<string>("AddressHost", _addressHost ?? "127.0.0.1");
+            PortHost = GetAttributeValue<int>("PortHost", _portHost > 0 ? _portHost : DefaultPortHost);
             SendBackground = GetAttributeValue<bool>("SendBackground", false);
         }
 
@@ -188,12 +189,11 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
         {
             try
             {
-                // The UDP client is closed before the background queue is drained, so records
-                // still queued are not sent.
-                FinalizeUDPClient();
-
+                // The background queue is drained before the UDP client is closed.
                 if (_sendBackground)
                     FinalizeBackground();
+
+                FinalizeUDPClient();
             }
             catch { }
             base.Close();
@@ -267,8 +267,13 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
 
         private void FinalizeBackground()
         {
+            // The sender is stopped between records, not aborted in the middle of one.
             if (_threadBackground != null) 
-                _threadBackground.Abort();
+            {
+                _closingBackground = true;
+                _eventNewItemBuffer.Set();
+                _threadBackground.Join();
+            }
 
             SendRecordsBufferBackground();
             Application.ThreadExit -= new EventHandler(Application_ApplicationExit);
@@ -276,7 +281,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
 
         private void ThreadBackground()
         {
-            while (_eventNewItemBuffer.WaitOne())
+            while (_eventNewItemBuffer.WaitOne() && !_closingBackground)
             {
                 SendRecordsBufferBackground();
             }
