@@ -21,8 +21,8 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
         public const string FileExtensionDefault = "ndt";
 
         /// <summary>
-        /// Folder always ends with a backslash, so PathFile and the write path are built by plain
-        /// concatenation.
+        /// Folder always ends with a directory separator, so PathFile and the write path are built by
+        /// plain concatenation.
         /// </summary>
         private string _pathFolder;
         private string _fileName;
@@ -82,29 +82,29 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                     {
                         // Under ASP.NET the default goes under the bin folder and the file is
                         // always named "Trace".
-                        _pathFolder = System.Web.HttpRuntime.BinDirectory + "\\Traces\\";
+                        _pathFolder = Path.Combine(System.Web.HttpRuntime.BinDirectory, "Traces") + Path.DirectorySeparatorChar;
                         _fileName = "Trace";
                     }
                     else
                     {
-                        _pathFolder = Application.StartupPath + "\\Traces\\";
-                        int posLastSlash = Application.ExecutablePath.LastIndexOf('\\');
+                        _pathFolder = Path.Combine(Application.StartupPath, "Traces") + Path.DirectorySeparatorChar;
+                        int posLastSlash = Application.ExecutablePath.LastIndexOf(Path.DirectorySeparatorChar);
                         int posIni = Application.ExecutablePath.LastIndexOf('.', Application.ExecutablePath.Length - 1);
                         // Searches for a second dot before the last one, so a name like "app.exe"
                         // or "app.vshost.exe" keeps only the text between that dot (or the last
-                        // backslash) and the end. Example: for "C:\Bin\App.exe" posIni falls back
-                        // to the backslash and the name becomes "App.exe".
+                        // separator) and the end. Example: for "C:\Bin\App.exe" posIni falls back
+                        // to the separator and the name becomes "App.exe".
                         posIni = Application.ExecutablePath.LastIndexOf('.', Application.ExecutablePath.Length - (Application.ExecutablePath.Length - posIni + 2));
-                        // With no earlier dot the name starts right after the last backslash.
+                        // With no earlier dot the name starts right after the last separator.
                         if (posIni < posLastSlash) posIni = posLastSlash;
                         _fileName = Application.ExecutablePath.Substring(posIni + 1);
                     }
                     // An empty or null value keeps the defaults chosen above.
                     if (value != null && value.Length > 0)
                     {
-                        // A value ending in a backslash is a folder only; the default name and
+                        // A value ending in a separator is a folder only; the default name and
                         // extension stay.
-                        if (value.EndsWith("\\"))
+                        if (value.EndsWith(Path.DirectorySeparatorChar.ToString()))
                         {
                             _pathFolder = value;
                         }
@@ -112,9 +112,9 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                         {
                             int posIni = -1;
                             int posFim = -1;
-                            // With no backslash posIni stays 0, so the default folder is kept and
+                            // With no separator posIni stays 0, so the default folder is kept and
                             // the whole value is treated as name plus extension.
-                            if ((posIni = value.LastIndexOf('\\') + 1) > 0)
+                            if ((posIni = value.LastIndexOf(Path.DirectorySeparatorChar) + 1) > 0)
                                 _pathFolder = value.Substring(0, posIni);
 
                             // Looks for the last dot only after the folder part, so dots in
@@ -153,9 +153,9 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                             bool erro = true;
                             // Falls back first to a Traces folder next to the executable, unless
                             // that was the folder that just failed.
-                            if (_pathFolder.ToLower() != (Application.StartupPath + "\\Traces\\").ToLower())
+                            if (_pathFolder.ToLower() != (Path.Combine(Application.StartupPath, "Traces") + Path.DirectorySeparatorChar).ToLower())
                             {
-                                _pathFolder = Application.StartupPath + "\\Traces\\";
+                                _pathFolder = Path.Combine(Application.StartupPath, "Traces") + Path.DirectorySeparatorChar;
                                 if (!Directory.Exists(_pathFolder))
                                 {
                                     try
@@ -178,9 +178,8 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                             // definir temp caso não consiga acesso a outra pasta
                             if (!erro)
                             {
-                                // GetTempPath already ends in a separator, so this yields a
-                                // doubled backslash, which Windows paths accept.
-                                _pathFolder = System.IO.Path.GetTempPath() + "\\";
+                                // GetTempPath already ends in a separator.
+                                _pathFolder = System.IO.Path.GetTempPath();
                             }
 
                             LogHelper.PublishCoreEvent("Erro ao criar Diretório. Detalhes do erro: " + exDir.Message + "\r\n" + 
