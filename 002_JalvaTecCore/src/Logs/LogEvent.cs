@@ -35,12 +35,12 @@ namespace JalvaTec.Core.Logs
                 // Foi enviado o número de argumentos
                 string[] temp = resourceString.Split(',');
 
-                _resourceKey = temp[0].ToLower().Replace(".EventMessage", "");
+                _resourceKey = temp[0].ToLower().Replace(".eventmessage", "");
                 numberargs = resourceString.Replace(temp[0], "");
             }
             else
             {
-                _resourceKey = resourceString.ToLower().Replace(".EventMessage", "");
+                _resourceKey = resourceString.ToLower().Replace(".eventmessage", "");
             }
 
             ResourceReader resourceReader = ResourceHelper.ResourceReader;
