@@ -51,6 +51,7 @@ namespace JalvaTec.Core.Web
             {
                 // Hooking Init lets the culture be set before controls load their text.
                 _localizePage.Init += new EventHandler(OnInit);
+                _localizePage.PreRender += new EventHandler(OnPreRender);
             }
         }
 
