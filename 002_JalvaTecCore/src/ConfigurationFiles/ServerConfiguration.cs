@@ -121,6 +121,7 @@ namespace JalvaTec.Core.ConfigurationFiles
         public void SetValue(Enum configKey, string value)
         {
             SetValue(OpenServerConfiguration(OpenLocalConfiguration()), configKey, value);
+            Refresh();
         }
 
         /// <summary>
