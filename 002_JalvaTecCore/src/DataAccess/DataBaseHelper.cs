@@ -721,8 +721,8 @@ namespace JalvaTec.Core.DataAccess
 			// Flag to check if the connection is closed
 			bool keepOpenedConnection = true;
 
-			// Create the command
-			using (IDbCommand command = provider.Connection.CreateCommand())
+			// Create the command (not disposed here: some providers close its reader with it)
+			IDbCommand command = provider.Connection.CreateCommand();
 			{
 				// Prepare the command
 				PrepareCommand(provider,
@@ -1258,6 +1258,7 @@ namespace JalvaTec.Core.DataAccess
 			}
 
 			DataBaseParameters parameters = new DataBaseParameters(provider);
+			string whereClause = source.WhereClause;
 
 			if ((search != null) && (search.SearchField.Length > 0) && (search.SearchCondition.Length > 0))
 			{
@@ -1265,19 +1266,19 @@ namespace JalvaTec.Core.DataAccess
 				searchCondition = searchCondition.Replace("*", "%").Replace("?", "_");
 				string searchField = QuoteSearchField(search.SearchField);
 
-				if ((source.WhereClause != null) && (source.WhereClause.Length > 0))
+				if ((whereClause != null) && (whereClause.Length > 0))
 				{
-					source.WhereClause += (" AND " + searchField + " LIKE '%" + searchCondition + "%'");
+					whereClause += (" AND " + searchField + " LIKE '%" + searchCondition + "%'");
 				}
 				else
 				{
-					source.WhereClause = (searchField + " LIKE '%" + searchCondition + "%'");
+					whereClause = (searchField + " LIKE '%" + searchCondition + "%'");
 				}
 			}
 
 			parameters.Add("Table", source.Table);
 			parameters.Add("PrimaryKey", source.PrimaryKey);
-			parameters.Add("WhereClause", source.WhereClause);
+			parameters.Add("WhereClause", whereClause);
 
 			if ((source.SortField != null) && (source.SortField.Length > 0))
 			{
@@ -1307,6 +1308,7 @@ namespace JalvaTec.Core.DataAccess
 
 			// Execute a query
 			DataTable result = ExecuteDataTable(provider,
+				transaction,
 				_spNamePagingRetrieveRows,
 				parameters);
 
@@ -1317,15 +1319,17 @@ namespace JalvaTec.Core.DataAccess
 
 				// Changing paramenters for counting
 				parameters.Add("Table", source.Table);
-				parameters.Add("WhereClause", source.WhereClause);
+				parameters.Add("WhereClause", whereClause);
 
 				// Calculate rows count
 				paging.RowsCount = (int)ExecuteScalar(provider,
+				transaction,
 				_spNamePagingRowsCount,
 				parameters);
 			}
 
-			provider.Connection.Close();
+			if (transaction == null)
+				provider.Connection.Close();
 
 			return (result);
 		}
@@ -1433,9 +1437,6 @@ namespace JalvaTec.Core.DataAccess
 			// Check if is necessary use the parameters
 			if (parameters != null)
 			{
-				// Pre process the update
-				command.Prepare();
-
 				// Add the parameters
 				foreach (IDataParameter parameter in parameters)
 				{

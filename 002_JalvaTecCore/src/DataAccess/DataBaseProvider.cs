@@ -77,6 +77,9 @@ namespace JalvaTec.Core.DataAccess
                 case DataBaseProviders.OleDBSQLServer:
                     return new OleDBSqlServerProvider();
 
+                case DataBaseProviders.OleDBSQLCE:
+                    return new OleDBSqlCeProvider();
+
 				default:
 					return new SqlServerProvider();
 			}
