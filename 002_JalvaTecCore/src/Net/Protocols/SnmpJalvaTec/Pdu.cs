@@ -223,7 +223,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 	{
 		private int _maxrepetitions;
 		private int _nonrepeaters;
-		private int _requestid;
+		private int _requestid = new Random().Next(1,999999999);
 
 		/// <summary>
 		/// Gets or sets Max Repetitions. This value is used to indicate the desired maximum size of the response message.
@@ -246,18 +246,12 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 		}
 
 		/// <summary>
-		/// Gets or sets the Request to be focus. Reading it yields a random number between
-		/// 1 and 999999999.
+		/// Gets or sets the Request to be focus. Until set or decoded it holds a random number
+		/// from 1 to 999999998.
 		/// </summary>
 		public int RequestID
 		{
-			// Random.Next excludes its upper bound, so the value returned ranges from 1 to
-			// 999999998.
-			get
-			{
-				Random r1 = new Random();
-				return r1.Next(1,999999999);
-			}
+			get { return _requestid; }
 
 			set
 			{
@@ -317,7 +311,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 	{
 		private int _errorindex;
 		private SnmpErrorStatus _errorstatus;
-		private int _requestid;
+		private int _requestid = new Random().Next(1,999999999);
 
 		/// <summary>
 		/// Gets or sets the element number of object in error when errorstatus is not 0.
@@ -339,18 +333,12 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 
 		/// <summary>
 		/// Gets or sets the Request ID. This value is used to identify a request for Set,
-		/// GetRequest, or GetNextRequest operations. Reading it yields a random number between
-		/// 1 and 999999999.
+		/// GetRequest, or GetNextRequest operations. Until set or decoded it holds a random
+		/// number from 1 to 999999998.
 		/// </summary>
 		public int RequestID
 		{
-			// Random.Next excludes its upper bound, so the value returned ranges from 1 to
-			// 999999998.
-			get
-			{
-				Random r1 = new Random();
-				return r1.Next(1,999999999);
-			}
+			get { return _requestid; }
 
 			set
 			{
