@@ -217,7 +217,8 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
         }
 
         /// <summary>
-        /// Converts the returned value to text. Integer, counter and gauge values print as decimal.
+        /// Converts the returned value to text. Integer, counter and gauge values print as decimal,
+        /// counters and gauges as unsigned.
         /// Octet strings are read as ANSI for their stated length. Any other type, including NULL,
         /// yields an empty string.
         /// </summary>
@@ -241,13 +242,13 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
 
                 case ASN_COUNTER:
 
-                    returnValue += (varBind.value.asnValue.number).ToString();
+                    returnValue += ((uint)varBind.value.asnValue.number).ToString();
 
                     break;
 
                 case ASN_GAUGE:
 
-                    returnValue += (varBind.value.asnValue.number).ToString();
+                    returnValue += ((uint)varBind.value.asnValue.number).ToString();
 
                     break;
 
@@ -255,7 +256,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
 
                     byte[] ipAddressByte = new byte[4];
         
-                    Marshal.Copy((IntPtr)varBind.value.asnValue.number, ipAddressByte, 0, 4);
+                    Marshal.Copy(varBind.value.asnValue.str.stream, ipAddressByte, 0, 4);
                     returnValue += (ipAddressByte[0]).ToString() + "." + (ipAddressByte[1]).ToString() 
                         + "." + (ipAddressByte[2]).ToString() + "." + (ipAddressByte[3]).ToString();
 
