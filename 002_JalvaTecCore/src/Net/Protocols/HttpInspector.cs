@@ -87,13 +87,16 @@ namespace JalvaTec.Core.Net.Protocols
             byte[] buf = new byte[256];
             string sResponse = "";
             int nReadBytes;
+            Decoder utf8 = System.Text.Encoding.UTF8.GetDecoder();
+            char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(256)];
 
-            // Reads in 256-byte chunks until Read returns 0. The final zero-length read appends
+            // Reads in 256-byte chunks until Read returns 0. The decoder keeps the bytes of a
+            // character split between chunks for the next one. The final zero-length read appends
             // nothing.
             do
             {
                 nReadBytes = myStream.Read(buf, 0, 256);
-                sResponse = sResponse + System.Text.Encoding.UTF8.GetString(buf, 0, nReadBytes);
+                sResponse = sResponse + new string(chars, 0, utf8.GetChars(buf, 0, nReadBytes, chars, 0));
             } while (nReadBytes > 0);
             myStream.Close();
             return sResponse;
