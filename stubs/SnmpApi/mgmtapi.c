@@ -9,6 +9,7 @@
  * GetLastError gives this thread's last error of these functions: 40 (SNMP_MGMTAPI_TIMEOUT) on a
  * timeout, 47 (SNMP_MGMTAPI_INVALID_SESSION) for a null session, else net-snmp's error number.
  */
+#include <pthread.h>
 #include <stdlib.h>
 #include <string.h>
 #include <net-snmp/net-snmp-config.h>
@@ -91,13 +92,15 @@ static void oid_copy(AsnObjectIdentifier *target, const oid *name, size_t length
 		target->ids[i] = (unsigned int) name[i];
 }
 
+static void init_library(void)
+{
+	init_snmp("mgmtapi");
+}
+
 static void init_once(void)
 {
-	static int done;
-	if (!done) {
-		init_snmp("mgmtapi");
-		done = 1;
-	}
+	static pthread_once_t once = PTHREAD_ONCE_INIT;
+	pthread_once(&once, init_library);
 }
 
 /* Text such as ".1.3.6.1.2.1.1.1.0" (or a name from the loaded MIBs) to an OID. */
@@ -198,7 +201,9 @@ int SnmpMgrRequest(void *session, unsigned char requestType, SnmpVarBindList *va
 			last_error = 40;
 		} else {
 			int clib, snmp;
-			snmp_sess_error(session, &clib, &snmp, NULL);
+			char *text = NULL;
+			snmp_sess_error(session, &clib, &snmp, &text);
+			free(text);
 			last_error = (unsigned int) -snmp;
 		}
 		if (response != NULL)

@@ -100,6 +100,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec.Snmp.Asn
 				case (byte) PduType.Set: asnobject = new SnmpAsnSetPDU(); break;
 				case (byte) PduType.Trap: asnobject = new SnmpAsnTrapVersion1PDU(); break;
 				case (byte) PduType.GetBulk: asnobject = new SnmpAsnGetBulkPDU(); break;
+				case (byte) PduType.Inform: asnobject = new SnmpAsnInformPDU(); break;
 				case (byte) PduType.V2Trap: asnobject = new SnmpAsnTrapVersion2PDU(); break;
 				case (byte) PduType.Report: asnobject = new SnmpAsnReportPDU(); break;
 				default: throw new SnmpException("Unexpected SNMP format.");

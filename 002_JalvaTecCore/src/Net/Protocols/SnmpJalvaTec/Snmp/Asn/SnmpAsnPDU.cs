@@ -73,6 +73,16 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec.Snmp.Asn
 	}
 
 	/// <summary>
+	/// InformRequest PDU.
+	/// </summary>
+	public class SnmpAsnInformPDU : SnmpAsnPDUBase
+	{
+		public SnmpAsnInformPDU() : base(PduType.Inform)
+		{
+		}
+	}
+
+	/// <summary>
 	/// version 2 Trap PDU.
 	/// </summary>
 	public class SnmpAsnTrapVersion2PDU : SnmpAsnPDUBase
