@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Reflection;
 
 namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop.Utils
 {
@@ -19,6 +20,11 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop.Utils
 
             // Without this refresh, AppSettings would keep returning the previously cached value.
             ConfigurationManager.RefreshSection("appSettings");
+
+            // Mono's RefreshSection does nothing, so its cached configuration is dropped here and
+            // the next read loads the saved file.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            configSystem?.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(configSystem, null);
         }
     }
 }
