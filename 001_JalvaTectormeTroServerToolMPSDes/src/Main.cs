@@ -238,9 +238,13 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                                 if (!chromeBrowser.ChromiumWebBrowserStarting)
                                 {
                                     // Only absolute http, https and mailto addresses are handed to
-                                    // the system default handler.
+                                    // the system default handler. Mono cannot open an address
+                                    // through the shell, so outside Windows it goes to xdg-open.
                                     if (IsExternalBrowserAddress(chromeBrowser.Address))
-                                        System.Diagnostics.Process.Start(chromeBrowser.Address);
+                                        if (Environment.OSVersion.Platform == PlatformID.Unix)
+                                            System.Diagnostics.Process.Start("xdg-open", chromeBrowser.Address);
+                                        else
+                                            System.Diagnostics.Process.Start(chromeBrowser.Address);
 
                                     // A pop-up tab is closed. The home tab cannot be closed, so it
                                     // goes back instead.
@@ -389,7 +393,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
 
                     // OK loads the new address. Cancel exits if no address is stored, otherwise it
                     // asks again.
-                    if (new Configurations(_url, true).ShowDialog(this) == DialogResult.OK)
+                    if (new Configurations(chromeBrowser.Address, true).ShowDialog(this) == DialogResult.OK)
                         chromeBrowser.Load(_url);
                     else
                         if (string.IsNullOrEmpty(_url))
