@@ -131,7 +131,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                         });
                         panelChromeBrowserPage.InvokeThreadIfRequired(() => panelChromeBrowserPage.Dispose());
                         ConfigurationManagerHelper.Add("MPSAddress", _provider);
-                        DialogResult = DialogResult.OK;
+                        this.InvokeThreadIfRequired(() => DialogResult = DialogResult.OK);
                     }
                     else
                     {
@@ -162,7 +162,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                         }
 
                         // None keeps the dialog open so the user can pick another address.
-                        DialogResult = DialogResult.None;
+                        this.InvokeThreadIfRequired(() => DialogResult = DialogResult.None);
                     }
                 });
         }
