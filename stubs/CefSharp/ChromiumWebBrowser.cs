@@ -31,13 +31,15 @@ namespace CefSharp.WinForms
 
             // Like Chromium, the browser starts after the caller has set it up and the UI thread
             // is free again: then it tells it is initialized and loads the address. This browser's
-            // UI thread is the WinForms one: it is created there, and a pop-up request is made there.
-            SynchronizationContext context = SynchronizationContext.Current ?? new SynchronizationContext();
-            context.Post(state =>
+            // UI thread is the one that creates it (a pop-up request is made there too).
+            var start = new System.Windows.Forms.Timer { Interval = 1 };
+            start.Tick += (sender, e) =>
             {
+                start.Dispose();
                 IsBrowserInitializedChanged?.Invoke(this, EventArgs.Empty);
                 Load(Address);
-            }, null);
+            };
+            start.Start();
         }
 
         public event EventHandler IsBrowserInitializedChanged;
@@ -58,14 +60,12 @@ namespace CefSharp.WinForms
 
         public void Load(string url)
         {
-            lock (_history)
-                _history.Add(url);
-            Navigate(url);
+            Navigate(url, true);
         }
 
         public void Reload()
         {
-            Navigate(Address);
+            Navigate(Address, false);
         }
 
         public void Back()
@@ -78,7 +78,7 @@ namespace CefSharp.WinForms
                 _history.RemoveAt(_history.Count - 1);
                 previous = _history[_history.Count - 1];
             }
-            Navigate(previous);
+            Navigate(previous, false);
         }
 
         public void Stop()
@@ -91,15 +91,18 @@ namespace CefSharp.WinForms
             return Task.FromResult(_source);
         }
 
-        private void Navigate(string url)
+        private void Navigate(string url, bool addToHistory)
         {
-            Address = url;
             var loading = new CancellationTokenSource();
             Interlocked.Exchange(ref _loading, loading)?.Cancel();
-            Task.Run(() => Fetch(url, loading.Token));
+            Task.Run(() => Fetch(url, addToHistory, loading.Token));
         }
 
-        private void Fetch(string url, CancellationToken token)
+        /// <summary>
+        /// Like Chromium, the address and the history change when a page is shown, not for a
+        /// download.
+        /// </summary>
+        private void Fetch(string url, bool addToHistory, CancellationToken token)
         {
             string html;
             try
@@ -125,6 +128,9 @@ namespace CefSharp.WinForms
             if (token.IsCancellationRequested)
                 return;
 
+            if (addToHistory)
+                lock (_history)
+                    _history.Add(url);
             Address = url;
             Match title = Regex.Match(html, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             Title = title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value.Trim()) : url;
