@@ -206,6 +206,7 @@ namespace JalvaTec.Tests
 
             // A download from a tab saves the file and closes the tab; from the home tab it reloads.
             string saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads", _download);
+            bool hadDownloads = Directory.Exists(Path.GetDirectoryName(saved));
             try
             {
                 PopUp(main, Site + "report.csv");
@@ -218,6 +219,8 @@ namespace JalvaTec.Tests
             finally
             {
                 File.Delete(saved);
+                if (!hadDownloads)
+                    Directory.Delete(Path.GetDirectoryName(saved));
             }
         }
 
