@@ -162,6 +162,7 @@ namespace JalvaTec.Tests
                 tabs.TabPages.Add(page);
                 var list = new ListView();
                 list.Columns.Add("GPVError");
+                list.Items.Add(new ListViewItem(new[] { "Version", "Level" }));
                 var tree = new TreeView();
                 tree.Nodes.Add(new TreeNode("x") { Tag = "GPVWarning" });
                 form.Menu.MenuItems.Add("GPVUpdates");
@@ -169,8 +170,9 @@ namespace JalvaTec.Tests
 
                 GlobalizationForms.LocalizeResources(form);
 
-                Assert.Equal(new[] { "Configurações", "Endereço do MPS", "Salvar", "Atualizações", "Outro", "Erro", "Aviso", "Atualizações" },
-                    new[] { form.Text, label.Text, button.Text, page.Text, check.Text, list.Columns[0].Text, tree.Nodes[0].Text, form.Menu.MenuItems[0].Text });
+                Assert.Equal(new[] { "Configurações", "Endereço do MPS", "Salvar", "Atualizações", "Outro", "Erro", "Versão", "Nível", "Aviso", "Atualizações" },
+                    new[] { form.Text, label.Text, button.Text, page.Text, check.Text, list.Columns[0].Text, list.Items[0].Text,
+                        list.Items[0].SubItems[1].Text, tree.Nodes[0].Text, form.Menu.MenuItems[0].Text });
             }
         }
 

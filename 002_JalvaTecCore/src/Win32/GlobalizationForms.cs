@@ -76,7 +76,8 @@ namespace JalvaTec.Core.Win32
                             listView.Items[j].Text = LocalizeControl(textColumn, resReader);
                         }
 
-                        for (int k = 0; k < listView.Items[j].SubItems.Count; k++)
+                        // SubItems[0] is the item's own Text, translated above.
+                        for (int k = 1; k < listView.Items[j].SubItems.Count; k++)
                         {
                             textColumn = listView.Items[j].SubItems[k].Text;
                             if (textColumn != null && textColumn.Length > 0)
