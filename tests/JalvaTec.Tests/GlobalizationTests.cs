@@ -109,6 +109,12 @@ namespace JalvaTec.Tests
             }
             // The neutral strings beside the test's own JalvaTec.Core.dll, as MPSDesktop reads them.
             Assert.Equal("Carregando...", ResourceHelper.GetString("GPVLoading", CultureInfo.InvariantCulture));
+
+            // A reader used in a using block is disposed once more by its finalizer.
+            var reader = new SatelliteAssemblyReader();
+            using (reader)
+                Assert.Equal("Salvar", reader.GetString("GPVSave", CultureInfo.InvariantCulture));
+            reader.Dispose();
         }
 
         [Fact]

@@ -60,8 +60,8 @@ namespace JalvaTec.Core.Globalization
 
         public override void Dispose()
         {
-            _resmgr.ReleaseAllResources();
-            // Any read after Dispose fails because the manager is gone.
+            _resmgr?.ReleaseAllResources();
+            // Any read after Dispose fails because the manager is gone; a second Dispose does nothing.
             _resmgr = null;
         }
     }
