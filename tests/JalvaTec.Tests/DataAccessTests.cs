@@ -28,10 +28,12 @@ namespace JalvaTec.Tests
             string password = File.ReadAllLines("/etc/firebird/3.0/SYSDBA.password")
                 .Select(l => l.Trim()).Where(l => l.StartsWith("ISC_PASSWORD=")).Select(l => l.Substring(13).Trim('"')).Last();
             string file = Path.Combine(Path.GetTempPath(), "jalvatec-dataaccess-" + Guid.NewGuid().ToString("N") + ".fdb");
+            // With no ApplicationName, FirebirdClient reads System.Web's HostingEnvironment once System.Web is loaded; under
+            // Mono that hands the whole process's ConfigurationManager to ASP.NET, and later tests read no appSettings.
             string cs = new FbConnectionStringBuilder
             {
                 DataSource = "127.0.0.1", Port = 3050, Database = file, UserID = "SYSDBA", Password = password,
-                Pooling = false, ConnectionTimeout = 10, Charset = "UTF8"
+                Pooling = false, ConnectionTimeout = 10, Charset = "UTF8", ApplicationName = "JalvaTec.Tests"
             }.ToString();
             FbConnection.CreateDatabase(cs);
             using (FbConnection connection = new FbConnection(cs))
@@ -134,7 +136,7 @@ namespace JalvaTec.Tests
             FbConnectionStringBuilder cs = new FbConnectionStringBuilder(_db.ConnectionString);
             string cipher = Encrypt(TripleDES.Create(), MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("CRYPTO_KEY_PLACEHOLDER")), cs.Password);
             ConnectionAttribute attribute = new ConnectionAttribute(string.Join(",", cipher, cs.UserID, cs.Database, cs.DataSource, 3));
-            attribute.Options = "Pooling=false";
+            attribute.Options = "Pooling=false;Application Name=JalvaTec.Tests";
             DataBaseProvider provider = DataBaseProvider.CreateProvider(attribute.ProviderType, attribute);
             _providers.Add(provider);
             DataBaseParameters parameters = new DataBaseParameters(provider);
