@@ -125,7 +125,8 @@ namespace CefSharp.WinForms
             {
                 html = EmptyHtml;
             }
-            if (token.IsCancellationRequested)
+            // Like Chromium, a closed (disposed) browser shows nothing more and raises no events.
+            if (token.IsCancellationRequested || IsDisposed)
                 return;
 
             if (addToHistory)

@@ -53,6 +53,8 @@ namespace JalvaTec.Tests
                 try { top.Invoke((MethodInvoker)top.Close); } catch (Exception) { }
                 _ui.Join(500);
             }
+            // The next test's program starts only when this one's UI thread has ended.
+            _ui?.Join(5000);
             _server.Close();
             if (_config == null)
                 File.Delete(_configPath);
