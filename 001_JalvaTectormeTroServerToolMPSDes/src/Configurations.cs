@@ -17,6 +17,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
     {
         private static readonly int _version = 2;
         private ChromiumWebBrowser _chromeBrowser;
+        private int[] _otherBrowserSubProcesses;
         private bool _isFromSettingsMenu;
         private string _provider;
 
@@ -87,7 +88,8 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
             Cursor = Cursors.WaitCursor;
             groupBoxMPSAddresses.Enabled = false;
 
-            // The browser is created once and reused, so FrameLoadEnd is subscribed only once.
+            // The browser is created once and reused, so FrameLoadEnd is subscribed only once. It is
+            // created again only after a failed check killed its subprocesses.
             if (_chromeBrowser != null)
             {
                 _chromeBrowser.Load(_provider);
@@ -97,6 +99,8 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                 // Any failure while creating the browser closes the dialog.
                 try
                 {
+                    // The subprocesses already running are not this dialog's.
+                    _otherBrowserSubProcesses = Process.GetProcessesByName("CefSharp.BrowserSubProcess").Select(process => process.Id).ToArray();
                     _chromeBrowser = new ChromiumWebBrowser(_provider);
                     _chromeBrowser.FrameLoadEnd += on_FrameLoadEnd;
                     panelChromeBrowserPage.Controls.Add(_chromeBrowser);
@@ -137,6 +141,12 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                     {
                         this.InvokeThreadIfRequired(() =>
                         {
+                            // Its subprocesses are killed below, so a retry loads in a new browser.
+                            if (!_isFromSettingsMenu)
+                            {
+                                _chromeBrowser.Dispose();
+                                _chromeBrowser = null;
+                            }
                             Cursor = Cursors.Default;
                             groupBoxMPSAddresses.Enabled = true;
                             btnSave.Enabled = true;
@@ -151,11 +161,11 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                         txtAnother.InvokeThreadIfRequired(() => txtAnother.ForeColor = Color.Red);
                         panelChromeBrowserPage.InvokeThreadIfRequired(() => panelChromeBrowserPage.Controls.Clear());
 
-                        // This kills every process with this name on the machine, not only the
-                        // ones this dialog started.
+                        // This kills the subprocesses started since this dialog's browser was
+                        // created; that browser was dropped above.
                         if (!_isFromSettingsMenu)
                         {
-                            var allInstances = Process.GetProcessesByName("CefSharp.BrowserSubProcess");
+                            var allInstances = Process.GetProcessesByName("CefSharp.BrowserSubProcess").Where(process => !_otherBrowserSubProcesses.Contains(process.Id));
 
                             if (allInstances.Count() > 0)
                                 allInstances.ToList().ForEach(process => process.Kill());

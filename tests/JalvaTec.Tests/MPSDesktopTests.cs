@@ -90,6 +90,37 @@ namespace JalvaTec.Tests
         }
 
         [Fact]
+        public void InvalidAddressKeepsOtherBrowserProcessesAndTheRetryWorks()
+        {
+            // A browser subprocess of another program, running before the dialog.
+            string folder = Path.Combine(Path.GetTempPath(), "mpsdesktop-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy("/bin/sleep", Path.Combine(folder, "CefSharp.BrowserSubProcess"));
+            Process.Start("chmod", "+x " + Path.Combine(folder, "CefSharp.BrowserSubProcess")).WaitForExit();
+            Process other = Process.Start(Path.Combine(folder, "CefSharp.BrowserSubProcess"), "60");
+            try
+            {
+                ConfigurationManagerHelper.Add("MPSAddress", "");
+                RunProgram();
+                Form dialog = OpenForm("Configurations");
+                Control label = Find(dialog, "labelResult");
+                OnUi(dialog, () => ((RadioButton)Find(dialog, "rbtMpsAnother")).Checked = true);
+                Save(dialog, Site + "other.html");
+                WaitUntil(() => OnUi(dialog, () => label.Text == ResourceHelper.GetString("GPVAddressIsInvalid") && Find(dialog, "btnSave").Enabled), "address is invalid");
+
+                Save(dialog, Site);
+                OpenForm("Main");
+                Assert.False(other.WaitForExit(500), "the other program's browser process was killed");
+            }
+            finally
+            {
+                if (!other.HasExited)
+                    other.Kill();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void MainWindowShowsTheLogoUntilThePageLoads()
         {
             int logosBeforeLoad = -1;
