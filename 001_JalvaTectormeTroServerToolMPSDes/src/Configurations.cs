@@ -114,16 +114,20 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
         }
 
         /// <summary>
-        /// FrameLoadEnd can fire for every frame. The continuation runs off the UI thread, so
-        /// control updates go through InvokeThreadIfRequired.
+        /// FrameLoadEnd can fire for every frame; only the main frame's page is checked. The
+        /// continuation runs off the UI thread, so control updates go through InvokeThreadIfRequired.
         /// </summary>
         private void on_FrameLoadEnd(object sender, FrameLoadEndEventArgs e)
         {
+            if (!e.IsMainFrame)
+                return;
+
             ((ChromiumWebBrowser)sender)
                 .GetSourceAsync()
                 .ContinueWith((Task<string> taskHtml) =>
                 {
-                    var html = taskHtml.Result;
+                    // A source that could not be read counts as a page without the tag.
+                    var html = taskHtml.Status == TaskStatus.RanToCompletion ? taskHtml.Result : null;
 
                     // The address is accepted only if the page source contains this literal tag.
                     if (html != null && html.Contains("<mpsdesktopversion>"))
