@@ -483,6 +483,9 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
             // the mouse-click handler.
             if(e.Index != 0)
                 e.Graphics.DrawImage(imgClose, new Point(r.X + (chromeBrowserTabControl.GetTabRect(e.Index).Width - _imageLocation.X), _imageLocation.Y));
+
+            s.Dispose();
+            imgClose.Dispose();
         }
 
         /// <summary>
