@@ -170,9 +170,11 @@ namespace JalvaTec.Core.Caching
         /// <returns>Dados</returns>
         public override TData GetData(TKey key)
         {
-            // Unlike TryGetData this reads without the lock, and a missing key throws
-            // KeyNotFoundException.
-            return _inMemoryStrongCache[key].Data;
+            // Unlike TryGetData a missing key throws KeyNotFoundException.
+            lock (_syncRoot)
+            {
+                return _inMemoryStrongCache[key].Data;
+            }
         }
 
         /// <summary>
@@ -193,8 +195,11 @@ namespace JalvaTec.Core.Caching
         /// <returns></returns>
         public override bool ContainsKey(TKey key)
         {
-            // This read is not locked either. TryGetData calls it while already holding _syncRoot.
-            return _inMemoryStrongCache.ContainsKey(key);
+            // TryGetData calls it while already holding _syncRoot.
+            lock (_syncRoot)
+            {
+                return _inMemoryStrongCache.ContainsKey(key);
+            }
         }
 
         /// <summary>
@@ -229,13 +234,19 @@ namespace JalvaTec.Core.Caching
         {
             get
             {
-                return _inMemoryStrongCache[key].Data;
+                lock (_syncRoot)
+                {
+                    return _inMemoryStrongCache[key].Data;
+                }
             }
             set
             {
                 // The setter only updates an existing entry; a missing key throws instead of
                 // adding one.
-                _inMemoryStrongCache[key].Data = value;
+                lock (_syncRoot)
+                {
+                    _inMemoryStrongCache[key].Data = value;
+                }
             }
         }
 
@@ -414,14 +425,16 @@ namespace JalvaTec.Core.Caching
         /// <returns>Dados</returns>
         public override TData GetData(TKey key)
         {
-            WeakReference reference = _inMemoryWeakCache[key];
-            // A dead entry is reported as KeyNotFoundException, the same as a key that is absent.
-            // IsAlive and Target are read separately, so the item can be collected in between and
-            // the cast then returns null.
-            if (reference.IsAlive)
-                return (TData)reference.Target;
-            else
-                throw new KeyNotFoundException();
+            lock (_syncRoot)
+            {
+                WeakReference reference = _inMemoryWeakCache[key];
+                // A dead entry is reported as KeyNotFoundException, the same as a key that is absent.
+                // Target is read once, so an item collected at any moment counts as dead.
+                if (reference.Target is TData data)
+                    return data;
+                else
+                    throw new KeyNotFoundException();
+            }
         }
 
         /// <summary>
@@ -443,7 +456,11 @@ namespace JalvaTec.Core.Caching
         public override bool ContainsKey(TKey key)
         {
             WeakReference weakReference;
-            bool contains = _inMemoryWeakCache.TryGetValue(key, out weakReference);
+            bool contains;
+            lock (_syncRoot)
+            {
+                contains = _inMemoryWeakCache.TryGetValue(key, out weakReference);
+            }
             if (contains)
             {
                 if (weakReference.IsAlive)
@@ -470,11 +487,11 @@ namespace JalvaTec.Core.Caching
         {
             lock (_syncRoot)
             {
-                if (ContainsKey(key))
+                // The item may be collected after the IsAlive check in ContainsKey, so Target is
+                // checked again as it is read.
+                if (ContainsKey(key) && _inMemoryWeakCache[key].Target is TData target)
                 {
-                    // The item may be collected between the IsAlive check in ContainsKey and this
-                    // read of Target.
-                    data = (TData)_inMemoryWeakCache[key].Target;
+                    data = target;
                     return true;
                 }
                 else
@@ -494,11 +511,14 @@ namespace JalvaTec.Core.Caching
         {
             get
             {
-                WeakReference weakReference = _inMemoryWeakCache[key];
-                if (weakReference.IsAlive)
-                    return (TData)weakReference.Target;
-                else
-                    throw new KeyNotFoundException();
+                lock (_syncRoot)
+                {
+                    WeakReference weakReference = _inMemoryWeakCache[key];
+                    if (weakReference.Target is TData data)
+                        return data;
+                    else
+                        throw new KeyNotFoundException();
+                }
             }
             set
             {
@@ -522,6 +542,8 @@ namespace JalvaTec.Core.Caching
         public class Enumerator : IEnumerator<CacheItem<TKey, TData>>
         {
             private IEnumerator<KeyValuePair<TKey, WeakReference>> _rowsEnumerator;
+            // Holds the current item's data, so it is not collected before Current reads it.
+            private object _currentData;
 
             public Enumerator(IEnumerator<KeyValuePair<TKey, WeakReference>> rowsEnumerator)
             {
@@ -564,7 +586,11 @@ namespace JalvaTec.Core.Caching
             /// <returns></returns>
             public bool MoveNext()
             {
-                return _rowsEnumerator.MoveNext();
+                // Entries whose data was already collected are skipped.
+                while (_rowsEnumerator.MoveNext())
+                    if ((_currentData = _rowsEnumerator.Current.Value.Target) != null)
+                        return true;
+                return false;
             }
 
             /// <summary>
