@@ -38,8 +38,7 @@ namespace JalvaTec.Core.ConfigurationDocument
 				foreach(DataColumn dc in dsXmlDoc.Tables[0].Columns)
 				{
 					// Reading matches the column caption without regard to case or surrounding
-					// spaces, but SetValue matches it exactly. A key that differs only in case can
-					// therefore be found here yet added again as a new column by SetValue.
+					// spaces, the same way SetValue does.
 					if (dc.Caption.ToLower()==key.Trim().ToLower()) 
 						return dsXmlDoc.Tables[0].Rows[0][dc].ToString();
 				}
@@ -87,10 +86,10 @@ namespace JalvaTec.Core.ConfigurationDocument
 			dsXmlDoc.ReadXml(pathConfigDocument);
 			foreach(DataColumn dc in dsXmlDoc.Tables[0].Columns)
 			{
-				// The comparison is exact and case sensitive, unlike the one in GetValue.
-				if (dc.Caption==key)
+				// The comparison ignores case and surrounding spaces, like the one in GetValue.
+				if (dc.Caption.ToLower()==key.Trim().ToLower())
 				{
-					dsXmlDoc.Tables[0].Rows[0][key] = Value;
+					dsXmlDoc.Tables[0].Rows[0][dc] = Value;
 					dsXmlDoc.WriteXml(pathConfigDocument);
 					return;
 				}
