@@ -22,9 +22,10 @@ namespace JalvaTec.Core.ConfigurationFiles
         public static ServerConfiguration Instance { get { return lazy.Value; } }
 
         /// <summary>
-        /// Only the Lazy wrapper is built here; the files are first read on the first GetValue.
+        /// Only the Lazy wrapper is built here; the files are first read on the first GetValue,
+        /// and read again on the next one while a read fails.
         /// </summary>
-        private ServerConfiguration() { serverValues = new Lazy<KeyValueConfigurationCollection>(GetConfigurationValues);}
+        private ServerConfiguration() { serverValues = new Lazy<KeyValueConfigurationCollection>(GetConfigurationValues, System.Threading.LazyThreadSafetyMode.PublicationOnly);}
         #endregion
 
         private KeyValueConfigurationCollection GetConfigurationValues()
@@ -46,7 +47,7 @@ namespace JalvaTec.Core.ConfigurationFiles
         /// </summary>
         public void Refresh()
         {
-            serverValues = new Lazy<System.Configuration.KeyValueConfigurationCollection>(GetConfigurationValues);
+            serverValues = new Lazy<System.Configuration.KeyValueConfigurationCollection>(GetConfigurationValues, System.Threading.LazyThreadSafetyMode.PublicationOnly);
         }
 
         private Configuration OpenServerConfiguration(Configuration localConfig)
