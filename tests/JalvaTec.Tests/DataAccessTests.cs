@@ -227,6 +227,26 @@ namespace JalvaTec.Tests
             Assert.Equal(4, Convert.ToInt32(DataBaseHelper.ExecuteScalar(provider, CommandType.Text, "SELECT COUNT(*) FROM ITEMS")));
         }
 
+        // Mended slips: ExecuteView closed a connection the caller had opened, so the caller could not go on with it,
+        // and a lowercase direction word, or one after a field name starting with the word, got a second " ASC".
+        [Fact]
+        public void ExecuteView_KeepsTheCallersConnectionOpenAndSendsALowercaseSortAsGiven()
+        {
+            DataBaseProvider provider = Firebird();
+            SourceViewAttribute source = new SourceViewAttribute { Table = "ITEMS", PrimaryKey = "ID", SortField = "NAME desc" };
+            provider.Connection.Open();
+
+            DataRow row = DataBaseHelper.ExecuteView(provider, source).Rows[0];
+            Assert.Equal(ConnectionState.Open, provider.Connection.State);
+            provider.Connection.BeginTransaction().Rollback();
+            Assert.Equal("NAME desc", row["SORT_OUT"]);
+
+            source.SortField = "DESCRIPTION Desc";
+            Assert.Equal("DESCRIPTION Desc", source.SortField);
+            source.SortField = "DESCRIPTION";
+            Assert.Equal("DESCRIPTION ASC", source.SortField);
+        }
+
         [Fact]
         public void SqlServerCeProvider_RunsTextCommandsOnAFileDatabase()
         {

@@ -1301,35 +1301,45 @@ namespace JalvaTec.Core.DataAccess
 				parameters.Add("PageSize", 1000);
 			}
 
+			// Flag to check if the connection is closed
+			bool keepOpenedConnection = true;
+
 			if (provider.Connection.State == ConnectionState.Closed)
 			{
+				keepOpenedConnection = false;
 				provider.Connection.Open();
 			}
 
-			// Execute a query
-			DataTable result = ExecuteDataTable(provider,
-				transaction,
-				_spNamePagingRetrieveRows,
-				parameters);
-
-			if (paging != null)
+			DataTable result;
+			try
 			{
-				// Clear current parameters
-				parameters.Clear();
+				// Execute a query
+				result = ExecuteDataTable(provider,
+					transaction,
+					_spNamePagingRetrieveRows,
+					parameters);
 
-				// Changing paramenters for counting
-				parameters.Add("Table", source.Table);
-				parameters.Add("WhereClause", whereClause);
+				if (paging != null)
+				{
+					// Clear current parameters
+					parameters.Clear();
 
-				// Calculate rows count
-				paging.RowsCount = (int)ExecuteScalar(provider,
-				transaction,
-				_spNamePagingRowsCount,
-				parameters);
+					// Changing paramenters for counting
+					parameters.Add("Table", source.Table);
+					parameters.Add("WhereClause", whereClause);
+
+					// Calculate rows count
+					paging.RowsCount = (int)ExecuteScalar(provider,
+					transaction,
+					_spNamePagingRowsCount,
+					parameters);
+				}
 			}
-
-			if (transaction == null)
-				provider.Connection.Close();
+			finally
+			{
+				if (keepOpenedConnection == false)
+					provider.Connection.Close();
+			}
 
 			return (result);
 		}

@@ -163,11 +163,11 @@ namespace JalvaTec.Core.DataAccess.View
             get { return _sortField; }
             set 
             {
-                // IndexOf(...) < 1 is also true when the word sits at position 0, so a value that
-                // starts with "ASC" still gets " ASC" appended. The test is case sensitive, so
-                // "name desc" becomes "name desc ASC". A null value throws.
-                if ((value.IndexOf("ASC") < 1) &&
-                    (value.IndexOf("DESC") < 1))
+                // LastIndexOf(...) < 1 is also true when the word sits only at position 0, so a field
+                // that merely starts with it ("DESCRIPTION") still gets " ASC" appended. The test
+                // ignores case, so "name desc" stays as it is. A null value throws.
+                if ((value.LastIndexOf("ASC", StringComparison.OrdinalIgnoreCase) < 1) &&
+                    (value.LastIndexOf("DESC", StringComparison.OrdinalIgnoreCase) < 1))
                     value += " ASC";
 
                 _sortField = value; 
