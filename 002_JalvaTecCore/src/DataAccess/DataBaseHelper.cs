@@ -257,7 +257,7 @@ namespace JalvaTec.Core.DataAccess
 									DataTable fillDataTable)
 		{
 			// Flag to check if the connection is closed
-			bool keepOpenedConnection;
+			bool keepOpenedConnection = true;
 
 			// Create the command
 			IDbCommand command = provider.Connection.CreateCommand();
@@ -287,12 +287,6 @@ namespace JalvaTec.Core.DataAccess
 				// Fill the DataTable using default values for DataTable names, etc
 				provider.Fill(dataAdapter, fillDataTable);
 
-				// Close the connection if exists
-				if (keepOpenedConnection == false)
-				{
-					provider.Connection.Close();
-				}
-
 				// Dispose the data adapter
 				IDisposable disposableAdapter = dataAdapter as IDisposable;
 				if (disposableAdapter != null)
@@ -302,6 +296,12 @@ namespace JalvaTec.Core.DataAccess
 			}
 			finally
 			{
+				// Close the connection if exists
+				if (keepOpenedConnection == false)
+				{
+					provider.Connection.Close();
+				}
+
 				if (command != null)
 					command.Dispose();
 			}
@@ -499,7 +499,7 @@ namespace JalvaTec.Core.DataAccess
 			DataSet dataSet;
 
 			// Flag to check if the connection is closed
-			bool keepOpenedConnection;
+			bool keepOpenedConnection = true;
 
 			// Create the command
 			IDbCommand command = provider.Connection.CreateCommand();
@@ -525,12 +525,6 @@ namespace JalvaTec.Core.DataAccess
 				// Fill the DataSet using default values for DataTable names, etc
 				dataAdapter.Fill(dataSet);
 
-				// Close the connection if exists
-				if (keepOpenedConnection == false)
-				{
-					provider.Connection.Close();
-				}
-
 				// Dispose the data adapter
 				IDisposable disposableAdapter = dataAdapter as IDisposable;
 				if (disposableAdapter != null)
@@ -540,6 +534,12 @@ namespace JalvaTec.Core.DataAccess
 			}
 			finally
 			{
+				// Close the connection if exists
+				if (keepOpenedConnection == false)
+				{
+					provider.Connection.Close();
+				}
+
 				// Close the command if exists
 				if (command != null)
 					command.Dispose();
@@ -733,14 +733,24 @@ namespace JalvaTec.Core.DataAccess
 								parameters,
 								out keepOpenedConnection);
 
-				// Create the DataReader
-				if (keepOpenedConnection)
+				try
 				{
-					return command.ExecuteReader();
+					// Create the DataReader
+					if (keepOpenedConnection)
+					{
+						return command.ExecuteReader();
+					}
+					else
+					{
+						return command.ExecuteReader(CommandBehavior.CloseConnection);
+					}
 				}
-				else
+				catch
 				{
-					return command.ExecuteReader(CommandBehavior.CloseConnection);
+					// No reader closes the connection this call opened
+					if (keepOpenedConnection == false)
+						provider.Connection.Close();
+					throw;
 				}
 			}
 		}
@@ -929,13 +939,18 @@ namespace JalvaTec.Core.DataAccess
 								parameters,
 								out keepOpenedConnection);
 
-                // Execute the scalar
-                executeScalar = command.ExecuteScalar();
-
-                // Close the connection if exists
-                if (keepOpenedConnection == false)
+                try
                 {
-                    provider.Connection.Close();
+                    // Execute the scalar
+                    executeScalar = command.ExecuteScalar();
+                }
+                finally
+                {
+                    // Close the connection if exists
+                    if (keepOpenedConnection == false)
+                    {
+                        provider.Connection.Close();
+                    }
                 }
             }
 
@@ -1129,13 +1144,18 @@ namespace JalvaTec.Core.DataAccess
 								parameters,
 								out keepOpenedConnection);
 
-				// Execute the non query
-				command.ExecuteNonQuery();
-
-				// Close the connection if exists
-				if (keepOpenedConnection == false)
+				try
 				{
-					provider.Connection.Close();
+					// Execute the non query
+					command.ExecuteNonQuery();
+				}
+				finally
+				{
+					// Close the connection if exists
+					if (keepOpenedConnection == false)
+					{
+						provider.Connection.Close();
+					}
 				}
 			}
 		}
