@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using JalvaTec.Core.Diagnostics;
 using JalvaTec.Core.Diagnostics.TraceListeners;
@@ -67,6 +68,21 @@ namespace JalvaTec.Tests
             Assert.Equal(new[] { "Issue7", "Disk", "details" }, new[] { error.SwitchName, error.Category, error.MessageDetails });
             Assert.Contains(nameof(TraceHelperLevelsReachTheFileAndLoadBack), error.MethodName);
             Assert.Equal(Process.GetCurrentProcess().Id, error.ProcessID);
+        }
+
+        // Threads meeting the same new switch names at once each get its level.
+        [Fact]
+        public void NewSwitchNamesTracedFromManyThreads()
+        {
+            string prefix = Guid.NewGuid().ToString("N");
+            var start = new Barrier(4);
+            Exception[] errors = Enumerable.Range(0, 4).Select(t => Task.Factory.StartNew(() =>
+            {
+                start.SignalAndWait();
+                try { for (int i = 0; i < 20000; i++) TraceHelper.TraceInfo(prefix + i, "hidden info"); return null; }
+                catch (Exception ex) { return ex; }
+            }, TaskCreationOptions.LongRunning)).ToArray().Select(task => task.Result).ToArray();
+            Assert.Equal(new Exception[4], errors);
         }
 
         // A folder alone keeps the default name, taken from the executable's file name.

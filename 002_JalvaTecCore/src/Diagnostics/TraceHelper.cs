@@ -302,12 +302,15 @@ namespace JalvaTec.Core.Diagnostics
 
         private static TraceLevel GetTraceSwitch(string switchName)
         {
-            if (_traceSwitchs.ContainsKey(switchName))
-                return _traceSwitchs[switchName].Level;
+            lock (_traceSwitchs)
+            {
+                if (_traceSwitchs.ContainsKey(switchName))
+                    return _traceSwitchs[switchName].Level;
 
-            TraceSwitch newTraceSwitch = new TraceSwitch(switchName, switchName, _switchAll.Level.ToString());
-            _traceSwitchs.Add(switchName, newTraceSwitch);
-            return newTraceSwitch.Level;
+                TraceSwitch newTraceSwitch = new TraceSwitch(switchName, switchName, _switchAll.Level.ToString());
+                _traceSwitchs.Add(switchName, newTraceSwitch);
+                return newTraceSwitch.Level;
+            }
         }
     }
 }
