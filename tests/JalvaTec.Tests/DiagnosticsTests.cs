@@ -121,6 +121,17 @@ namespace JalvaTec.Tests
                 new object[] { method.RecordType, method.Level, method.SwitchName, method.Category, method.Message, method.MessageDetails, method.MethodName, method.IndentStackFrame });
         }
 
+        // Only the time of day is kept, so a smaller time is the next day.
+        [Fact]
+        public void RecordsCrossingMidnightLoad()
+        {
+            string file = Path.Combine(_dir, "midnight.ndt");
+            File.WriteAllLines(file, new[] { "23:59:59.900;1;2; App.exe; before", "00:00:00.150;1;2; App.exe; after" });
+            var trace = new TraceFile(file);
+            trace.Load();
+            Assert.Equal(TimeSpan.FromMilliseconds(250), trace.Records[1].IntervalTime.TimeOfDay);
+        }
+
         // Records queued in the background must be sent by Close, to the "host:port" given.
         [Fact]
         public void UdpListenerRecordsReachTheUdpServer()

@@ -144,8 +144,9 @@ namespace JalvaTec.Core.Diagnostics.TraceManager
                     {
                         _records.Add(new TraceRecord(reader.ReadLine()));
 
+                        // Só a hora do dia é gravada: um horário menor que o anterior é do dia seguinte.
                         if (_records.Count > 1)
-                            _records[_records.Count - 1].IntervalTime = new DateTime(_records[_records.Count - 1].DateTime.Subtract(_records[_records.Count - 2].DateTime).Ticks);
+                            _records[_records.Count - 1].IntervalTime = new DateTime((_records[_records.Count - 1].DateTime.Subtract(_records[_records.Count - 2].DateTime).Ticks + TimeSpan.TicksPerDay) % TimeSpan.TicksPerDay);
                     }
                 }
             }
