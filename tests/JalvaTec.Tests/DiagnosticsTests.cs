@@ -191,6 +191,27 @@ namespace JalvaTec.Tests
             }
         }
 
+        // A console program that returns from Main ends, whatever listener or server it started.
+        [Theory]
+        [InlineData("new TraceUDPServer(18701).StartListen();")]
+        [InlineData("var l = new UDPTraceListener(\"127.0.0.1:18701\"); l.Attributes[\"SendBackground\"] = \"1\"; l.WriteLine(\"x\");")]
+        [InlineData("var s = TraceRemotingServer.Instance(); s.PortListen = 18702; s.StartListen(); new RemotingTraceListener(\"127.0.0.1:18702\").WriteLine(\"x\");")]
+        public void ConsoleProgramEndsAfterMain(string main)
+        {
+            string source = Path.Combine(_dir, "Main.cs"), program = Path.Combine(_dir, "Main.exe"), core = typeof(TraceHelper).Assembly.Location;
+            File.WriteAllText(source, "using JalvaTec.Core.Diagnostics.TraceListeners; using JalvaTec.Core.Diagnostics.TraceManager.Remoting; " +
+                "using JalvaTec.Core.Diagnostics.TraceManager.UDP; class P { static void Main() { " + main + " } }");
+            Process.Start(new ProcessStartInfo("mcs", "-out:" + program + " -r:" + core + " -r:System.Runtime.Remoting.dll " + source) { UseShellExecute = false }).WaitForExit();
+            var start = new ProcessStartInfo("mono", program) { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_PATH"] = Path.GetDirectoryName(core);
+            using (Process run = Process.Start(start))
+            {
+                bool ended = run.WaitForExit(20000);
+                if (!ended) run.Kill();
+                Assert.True(ended);
+            }
+        }
+
         [Fact]
         public void PublishedExceptionAndLogEventReadBackFromEventLog()
         {

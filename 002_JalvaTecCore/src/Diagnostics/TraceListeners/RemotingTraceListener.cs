@@ -111,6 +111,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                     Application.ThreadExit += new EventHandler(Application_ApplicationExit);
                     threadSend = new Thread(new ThreadStart(ThreadSendProfiler));
                     threadSend.Priority = ThreadPriority.Lowest;
+                    threadSend.IsBackground = true;
                     threadSend.Start();
 
                     Assembly mainAssembly = Assembly.GetEntryAssembly();

@@ -256,6 +256,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                 Application.ThreadExit += new EventHandler(Application_ApplicationExit);
                 _threadBackground = new Thread(new ThreadStart(ThreadBackground));
                 _threadBackground.Priority = ThreadPriority.Lowest;
+                _threadBackground.IsBackground = true;
                 _threadBackground.Start();
             }
             catch (Exception ex)

@@ -90,6 +90,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.UDP
                 _udpListen = new UdpClient(_portListen);
                 _threadListen = new Thread(ReadUDPTraceRecords);
                 _threadListen.Priority = ThreadPriority.Highest;
+                _threadListen.IsBackground = true;
                 _threadListen.Start();
             }
             catch (Exception ex)
