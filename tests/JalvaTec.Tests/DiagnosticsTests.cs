@@ -153,6 +153,17 @@ namespace JalvaTec.Tests
                 while (messages.Count < 21 && received.TryTake(out record, 5000))
                     messages.Add(record.Message);
                 Assert.Equal(new[] { "Trace Initialized" }.Concat(Enumerable.Range(0, 20).Select(i => "record " + i)), messages);
+
+                // Set after the first line, SendBackground loses no line.
+                listener = new UDPTraceListener("127.0.0.1:18701");
+                listener.WriteLine("Trace.Message; Warning; Net; Udp; first; ; ; 0;");
+                listener.SendBackground = true;
+                listener.WriteLine("Trace.Message; Warning; Net; Udp; later; ; ; 0;");
+                listener.Close();
+                messages.Clear();
+                while (messages.Count < 3 && received.TryTake(out record, 5000))
+                    messages.Add(record.Message);
+                Assert.Equal(new[] { "Trace Initialized", "first", "later" }, messages);
             }
             finally
             {

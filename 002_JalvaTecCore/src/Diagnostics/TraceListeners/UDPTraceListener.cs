@@ -68,7 +68,9 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
             }
             set
             {
-                _sendBackground = value;
+                // The background thread and queue are created at initialization only.
+                if (!_initializedAttributes)
+                    _sendBackground = value;
             }
         }
 
