@@ -423,7 +423,10 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
         public override void Close()
         {
             if (_fileWriter != null)
+            {
                 _fileWriter.Dispose();
+                _fileWriter = null;
+            }
 
             base.Close();
         }
