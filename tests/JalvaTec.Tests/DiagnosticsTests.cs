@@ -184,7 +184,7 @@ namespace JalvaTec.Tests
             {
                 var listener = new RemotingTraceListener("127.0.0.1:18702");
                 listener.WriteLine("Trace.Message; Error; Net; Remoting; over remoting; ; ; 0;");
-                // Without an entry assembly (the test's domain) the listener sends no first line of its own.
+                // Without an entry assembly (the test's domain) the listener's first line says so.
                 TraceRecord record = null;
                 bool got;
                 while ((got = received.TryTake(out record, 10000)) && record.Message != "over remoting") { }

@@ -67,7 +67,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
 
         public override void WriteLine(string message)
         {
-            // Messages are dropped silently when the initial connection failed.
+            // Messages are dropped silently when the initial connection failed or after Dispose.
             if (_profilerServerConnected)
             {
                 lock (_bufferOut)
@@ -90,6 +90,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                 if (threadSend != null) threadSend.Abort();
 
                 SendRecordBuffer();
+                _profilerServerConnected = false;
                 Application.ThreadExit -= new EventHandler(Application_ApplicationExit);
             }
             base.Dispose(disposing);
@@ -114,11 +115,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
                     threadSend.IsBackground = true;
                     threadSend.Start();
 
-                    Assembly mainAssembly = Assembly.GetEntryAssembly();
-                    // Entry assembly is null under ASP.NET, so this throws there and is caught
-                    // below.
-                    WriteLine("Trace.Message; Info; General; (Unknown); Trace Initialized; Assembly:" + mainAssembly.FullName +
-                              ", CLR Version:" + mainAssembly.ImageRuntimeVersion + ";[ Start Trace ]; 1;");
+                    WriteLine(TraceListenerUtil.TraceInitializeMessage);
                 }
             }
             catch (Exception ex)
