@@ -238,8 +238,7 @@ namespace JalvaTec.Core.Diagnostics.TraceListeners
             {
                 if (_UDPClientConnected)
                 {
-                    // ASCII encoding turns non-ASCII characters into '?'.
-                    byte[] byteMessage = Encoding.ASCII.GetBytes(traceRecordString);
+                    byte[] byteMessage = Encoding.UTF8.GetBytes(traceRecordString);
                     _UDPClient.Send(byteMessage, byteMessage.Length);
                 }
             }

@@ -135,7 +135,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.UDP
 
                     try
                     {
-                        OnNewRecord(new TraceRecord(Encoding.ASCII.GetString(arrayUdp, 0, arrayUdp.Length)));
+                        OnNewRecord(new TraceRecord(Encoding.UTF8.GetString(arrayUdp, 0, arrayUdp.Length)));
                     }
                     catch { }
                 }
