@@ -31,6 +31,7 @@ namespace JalvaTec.Tests
                     ResourceHelper.GetString("GPVLoading"), ResourceHelper.GetString("NoSuchKey"),
                     ResourceHelper.GetString("GPVSave", english), ResourceHelper.GetString("GPVWarning", english),
                     ResourceHelper.GetString("GPVSave + ' - ' + GPVError", english),
+                    ResourceHelper.GetString("GPVSave + ', ' + GPVError"), ResourceHelper.GetString("GPVSave + ', ' + GPVError", english),
                     ResourceHelper.ResourceReader.ExistCulture(english) + "|" + ResourceHelper.ResourceReader.ExistCulture(new CultureInfo("es-ES")),
                 };
             }
@@ -105,7 +106,7 @@ namespace JalvaTec.Tests
             using (var sandbox = new Sandbox())
             {
                 string[] texts = sandbox.Run("", isolated => isolated.Strings());
-                Assert.Equal(new[] { "Carregando...", "* NFD: NoSuchKey *", "Save", "Aviso", "Save - Error", "True|False" }, texts);
+                Assert.Equal(new[] { "Carregando...", "* NFD: NoSuchKey *", "Save", "Aviso", "Save - Error", "Salvar, Erro", "Save, Error", "True|False" }, texts);
             }
             // The neutral strings beside the test's own JalvaTec.Core.dll, as MPSDesktop reads them.
             Assert.Equal("Carregando...", ResourceHelper.GetString("GPVLoading", CultureInfo.InvariantCulture));

@@ -32,7 +32,7 @@ namespace JalvaTec.Core.Globalization
             {
                 split[i] = split[i].Trim();
                 string currentResourceString;
-                int positionOfComma = split[i].IndexOf(',');
+                int positionOfComma = split[i].IndexOf(',', split[i].StartsWith("'") ? split[i].IndexOf('\'', 1) + 1 : 0);
                 if (positionOfComma == -1)
                 {
                     if (split[i].StartsWith("'"))
@@ -88,7 +88,7 @@ namespace JalvaTec.Core.Globalization
             {
                 split[i] = split[i].Trim();
                 string currentResourceString;
-                int positionOfComma = split[i].IndexOf(',');
+                int positionOfComma = split[i].IndexOf(',', split[i].StartsWith("'") ? split[i].IndexOf('\'', 1) + 1 : 0);
                 if (positionOfComma == -1)
                 {
                     if (split[i].StartsWith("'"))
