@@ -217,6 +217,8 @@ namespace JalvaTec.Tests
                         Assert.Equal("Loading...|en-US|en-US", Get("pt-BR", session, out _));
                         Assert.Equal("Loading...|en-US|fr-FR", Get("pt-BR", "JalvaTec.Core.Globalization=CurrentCulture=fr-FR&CurrentUICulture=en-US", out _));
                         Assert.Equal("Carregando...|pt-BR|pt-BR", Get("pt-BR", null, out _));
+                        // A bare language with no culture of its doubled form ("en-EN") gets them too.
+                        Assert.Equal("Carregando...|pt-BR|pt-BR", Get("en", null, out _));
                     }
                     finally
                     {

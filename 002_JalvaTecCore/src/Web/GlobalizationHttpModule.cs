@@ -113,8 +113,10 @@ namespace JalvaTec.Core.Web
                             // Drops the quality weight, e.g. "en-US;q=0.8" becomes "en-US".
                             if (userCulture.IndexOf(';') > -1)
                                 userCulture = userCulture.Substring(0, userCulture.IndexOf(';'));
-                            // An unknown tag throws here and aborts the rest of the list.
-                            CultureInfo localeValue = new CultureInfo(userCulture);
+                            // An unknown tag, such as "en-EN" made from "en", is skipped.
+                            CultureInfo localeValue;
+                            try { localeValue = new CultureInfo(userCulture); }
+                            catch (CultureNotFoundException) { continue; }
                             // Only a language with its own resource set is taken; the first match
                             // in browser order wins.
                             if (ResourceHelper.ResourceReader.ExistCulture(localeValue))
