@@ -181,7 +181,7 @@ namespace JalvaTec.Core.Globalization
             {
                 // The namespace name is turned into its database ID through a stored procedure on
                 // every read.
-                string namespaceName = globalizationSettings.Value.GetManagerNamespaceID("JalvaTec.nBilling");
+                string namespaceName = globalizationSettings.Value.GetManagerNamespaceID(ManagerNamespaceNameSetting);
                 DataBaseProvider dataBaseProvider = DataBaseProvider.CreateProvider(DataBaseProviders.SQLServer, ManagerStoreAttributesSetting);
                 DataBaseParameters parameters = new DataBaseParameters(dataBaseProvider);
                 parameters.Add("NamespaceName", namespaceName);
@@ -227,7 +227,7 @@ namespace JalvaTec.Core.Globalization
 
         public void SetRegionalFormats(string newCultureName)
         {
-            Win32.Registry.Write(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "RegionalFormats", newCultureName);
+            Win32.Registry.Write64(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "RegionalFormats", newCultureName);
         }
 
         public string GetLocalizeLanguage(string defaultCultureName)
@@ -237,7 +237,7 @@ namespace JalvaTec.Core.Globalization
 
         public void SetLocalizeLanguage(string newCultureName)
         {
-            Win32.Registry.Write(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "LocalizeLanguage", newCultureName);
+            Win32.Registry.Write64(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "LocalizeLanguage", newCultureName);
         }
 
         public string GetResourceReaderValueSetting(string defaultValue)
@@ -247,7 +247,7 @@ namespace JalvaTec.Core.Globalization
 
         public void SetResourceReaderValueSetting(string newValue)
         {
-            Win32.Registry.Write(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "IResourceReader", newValue);
+            Win32.Registry.Write64(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "IResourceReader", newValue);
         }
 
         public string GetManagerStoreSetting(string defaultValue)
@@ -257,7 +257,7 @@ namespace JalvaTec.Core.Globalization
 
         public void SetManagerStoreSetting(string newValue)
         {
-            Win32.Registry.Write(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "ManagerIGlobalizationStore", newValue);
+            Win32.Registry.Write64(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "ManagerIGlobalizationStore", newValue);
         }
 
         public string GetManagerStoreAttributesSetting()
@@ -267,7 +267,7 @@ namespace JalvaTec.Core.Globalization
 
         public void SetManagerStoreAttributesSetting(string newValue)
         {
-            Win32.Registry.Write(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "ManagerStoreAttributes", newValue);
+            Win32.Registry.Write64(Win32.RegistryRoot.HKEY_LOCAL_MACHINE, REGISTRY_KEY, "ManagerStoreAttributes", newValue);
         }
 
         public string GetManagerNamespaceNameSetting(string defaultValue)
