@@ -116,6 +116,18 @@ namespace JalvaTec.Tests
         {
             Exception error = Assert.Throws<Exception>(() => SnmpManager.ReadOID(Agent, Community, "1.3.6.1.2.1.1.99.0"));
             Assert.StartsWith("SnmpMgrRequest: variable does not exist", error.Message);
+            // The failed get closes its session, so no socket is left open.
+            int open = Directory.GetFileSystemEntries("/proc/self/fd").Length;
+            Assert.Throws<Exception>(() => SnmpManager.ReadOID(Agent, Community, "1.3.6.1.2.1.1.99.0"));
+            Assert.Equal(open, Directory.GetFileSystemEntries("/proc/self/fd").Length);
+        }
+
+        [Fact]
+        public void ReadOID_SendsOneRequest()
+        {
+            const string getRequests = "1.3.6.1.2.1.11.15.0"; // snmpInGetRequests of the agent
+            long before = long.Parse(SnmpManager.ReadOID(Agent, Community, getRequests));
+            Assert.Equal(before + 1, long.Parse(SnmpManager.ReadOID(Agent, Community, getRequests)));
         }
 
         // 6 UTF-8 bytes a word, so 256-byte reads end inside "ç" or "ã".

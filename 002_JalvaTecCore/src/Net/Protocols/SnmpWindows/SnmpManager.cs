@@ -123,6 +123,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
                 throw new Exception("SnmpMgrClose fault occurred" 
                     + "Valores de erro: " + GetLastError().ToString() + ", outro " + Marshal.GetLastWin32Error().ToString());
             }
+            session = IntPtr.Zero;
         }
 
         /// <summary>
@@ -178,8 +179,6 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
             int errorStatus = 0;
             int errorIndex = 0;
 
-            SnmpMgrRequest(session, requestType, ref variableBindings, ref errorStatus, ref errorIndex);
-
             if (SnmpMgrRequest(session, requestType, ref variableBindings, ref errorStatus, ref errorIndex) == 0)
             {
                 //Free the binding list.
@@ -192,7 +191,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
             {
                 IntPtr intPr = IntPtr.Zero;
                 String val = Marshal.PtrToStringAnsi(intPr);	
-                SnmpUtilMemFree(intPr); 
+                SnmpUtilVarBindListFree(ref variableBindings);
                 throw new Exception("SnmpMgrRequest: variable does not exist " + val + "Valores de erro: " + GetLastError().ToString() + ", outro " + Marshal.GetLastWin32Error().ToString()); 
             }
             else if (errorStatus > 0)
@@ -296,6 +295,9 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
             }
             catch (Exception ex)
             {
+                // A failure before SnmpClose leaves the session open.
+                if (session != IntPtr.Zero)
+                    SnmpMgrClose(session);
                 throw new Exception(ex.Message);
             }
         }
