@@ -65,9 +65,8 @@ namespace JalvaTec.Core.Net.Protocols
                 // always equals the string length.
                 byte[] bytes = System.Text.Encoding.ASCII.GetBytes(_rawPostVars);
                 myReq.ContentLength = bytes.Length;
-                Stream outputStream = myReq.GetRequestStream();
-                outputStream.Write(bytes, 0, bytes.Length);
-                outputStream.Close();
+                using (Stream outputStream = myReq.GetRequestStream())
+                    outputStream.Write(bytes, 0, bytes.Length);
             }
             CredentialCache creds = new CredentialCache();
             // Credentials are registered only for the Basic scheme and only for this exact URL. An
@@ -93,12 +92,14 @@ namespace JalvaTec.Core.Net.Protocols
             // Reads in 256-byte chunks until Read returns 0. The decoder keeps the bytes of a
             // character split between chunks for the next one. The final zero-length read appends
             // nothing.
-            do
+            using (myStream)
             {
-                nReadBytes = myStream.Read(buf, 0, 256);
-                sResponse = sResponse + new string(chars, 0, utf8.GetChars(buf, 0, nReadBytes, chars, 0));
-            } while (nReadBytes > 0);
-            myStream.Close();
+                do
+                {
+                    nReadBytes = myStream.Read(buf, 0, 256);
+                    sResponse = sResponse + new string(chars, 0, utf8.GetChars(buf, 0, nReadBytes, chars, 0));
+                } while (nReadBytes > 0);
+            }
             return sResponse;
         }
     }
