@@ -96,7 +96,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 
 		/// <summary>
 		/// Builds the ASN form in the same field order that Decode reads, so the two must change
-		/// together. A type not listed here, such as InformPdu, yields null.
+		/// together. A type not listed here yields null.
 		/// </summary>
 		internal AsnObjectBase Encode()
 		{
@@ -161,6 +161,16 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec
 				e.AsnObjects.Add(new AsnInteger((int) setpdu.ErrorStatus));
 				e.AsnObjects.Add(new AsnInteger(setpdu.ErrorIndex));
 				e.AsnObjects.Add(setpdu.Variables.Encode());
+				return e;
+			}
+			if (pType == typeof(InformPdu))
+			{
+				InformPdu informpdu = (InformPdu) this;
+				SnmpAsnInformPDU e = new SnmpAsnInformPDU();
+				e.AsnObjects.Add(new AsnInteger(informpdu.RequestID));
+				e.AsnObjects.Add(new AsnInteger((int) informpdu.ErrorStatus));
+				e.AsnObjects.Add(new AsnInteger(informpdu.ErrorIndex));
+				e.AsnObjects.Add(informpdu.Variables.Encode());
 				return e;
 			}
 			// Version 1 traps have no request id or error fields. They carry the enterprise OID,
