@@ -247,20 +247,19 @@ namespace JalvaTec.Tests
             Assert.Equal(new[] { "ResourceType:String;Culture:en-US", "ResourceID;ResourceKey;StringTextNeutral;StringTextTranslated",
                 "1;Hello;Olá#pev# mundo;Hello#pev# world;", "4;Bye;Tchau;;" }, File.ReadAllLines(file, latin1));
 
-            // Import writes the rows the store refuses to C:\Strings.csv, which here is a "C:" folder
-            // in the current directory.
+            // Import writes the rows the store refuses to Strings.csv in the temp folder, from any
+            // working directory.
             string currentDirectory = Environment.CurrentDirectory;
-            Directory.CreateDirectory(Path.Combine(_dir, "C:"));
             Environment.CurrentDirectory = _dir;
             try
             {
                 Assert.False(manager.Import(file));
-                Assert.Equal("4;Bye;Tchau;", File.ReadAllText(@"C:\Strings.csv", latin1).Trim());
             }
             finally
             {
                 Environment.CurrentDirectory = currentDirectory;
             }
+            Assert.Equal("4;Bye;Tchau;", File.ReadAllText(Path.Combine(Path.GetTempPath(), "Strings.csv"), latin1).Trim());
             Assert.Equal(new[] { "SetCulture 1033 en-US", "String 1033 1 [Olá; mundo] [Hello; world]", "String 1033 4 [Tchau] []" },
                 store.Calls.Where(call => !call.StartsWith("Retrieve")));
         }

@@ -274,7 +274,7 @@ namespace JalvaTec.Core.Globalization.Manager
         {
             bool writeSucess = true;
 
-            StreamWriter swResourcesError = new StreamWriter(@"C:\Conceitos.csv", false, System.Text.Encoding.GetEncoding(28591));
+            StreamWriter swResourcesError = new StreamWriter(Path.Combine(Path.GetTempPath(), "Conceitos.csv"), false, System.Text.Encoding.GetEncoding(28591));
 
             sr.ReadLine();
             for (string linha = sr.ReadLine(); linha != null && linha.Length > 0; linha = sr.ReadLine())
@@ -318,7 +318,7 @@ namespace JalvaTec.Core.Globalization.Manager
 
             // Rows the store rejects are rewritten here in the same layout. The file is recreated
             // on every import, so earlier failures are lost.
-            StreamWriter swResourcesError = new StreamWriter(@"C:\Strings.csv", false, System.Text.Encoding.GetEncoding(28591));
+            StreamWriter swResourcesError = new StreamWriter(Path.Combine(Path.GetTempPath(), "Strings.csv"), false, System.Text.Encoding.GetEncoding(28591));
 
             // This skips the column header row written as the second line by WriteCSVFile.
             sr.ReadLine();
@@ -364,7 +364,7 @@ namespace JalvaTec.Core.Globalization.Manager
             bool writeSuccess = true;
             string linha;
 
-            StreamWriter swResourcesError = new StreamWriter(@"C:\Events.csv", false, System.Text.Encoding.GetEncoding(28591));
+            StreamWriter swResourcesError = new StreamWriter(Path.Combine(Path.GetTempPath(), "Events.csv"), false, System.Text.Encoding.GetEncoding(28591));
 
             sr.ReadLine();
             while ((linha = sr.ReadLine()) != null && linha.Length > 0)
