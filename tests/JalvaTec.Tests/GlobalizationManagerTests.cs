@@ -264,6 +264,20 @@ namespace JalvaTec.Tests
                 store.Calls.Where(call => !call.StartsWith("Retrieve")));
         }
 
+        [Fact]
+        public void Import_UnquotesOnlyTheFieldsASpreadsheetQuoted()
+        {
+            MemoryStore store = new MemoryStore();
+            string file = Path.Combine(_dir, "en-US.String.csv");
+            File.WriteAllLines(file, new[] { "ResourceType:String;Culture:en-US", "ResourceID;ResourceKey;StringTextNeutral;StringTextTranslated",
+                "1;Hello;\"diga \"\"oi\"\"\";say hi;", "4;Bye;\"\"\"Tchau\"\"\";;", "5;Quote;\"a \"\"b\"\"\";\"c \"\"d\"\"\";" }, Encoding.GetEncoding(28591));
+
+            Assert.False(new ResourcesCultureManager(store, 1, "JalvaTec.Core").Import(file));
+
+            Assert.Equal(new[] { "String 1033 1 [diga \"oi\"] [say hi]", "String 1033 4 [\"Tchau\"] []", "String 1033 5 [a \"b\"] [c \"d\"]" },
+                store.Calls.Where(call => call.StartsWith("String")));
+        }
+
         [Theory]
         [InlineData(AssembliesTypes.ResX)]
         [InlineData(AssembliesTypes.Json)]

@@ -341,9 +341,10 @@ namespace JalvaTec.Core.Globalization.Manager
                         // After Remove(0, 1) the string is one character shorter, so index
                         // Length-2 of the original is the last character. For example, "say
                         // ""hi""" becomes: say "hi". The translated field is stripped the same way
-                        // and is assumed to be quoted too.
+                        // when it is quoted too; an unquoted or empty one is kept as read.
                         sDados[2] = sDados[2].Remove(0, 1).Remove(sDados[2].Length - 2, 1).Replace("\"\"", "\"");
-                        sDados[3] = sDados[3].Remove(0, 1).Remove(sDados[3].Length - 2, 1).Replace("\"\"", "\"");
+                        if (sDados[3].StartsWith("\""))
+                            sDados[3] = sDados[3].Remove(0, 1).Remove(sDados[3].Length - 2, 1).Replace("\"\"", "\"");
                     }
 
                     if (!_globalizationStore.UpdateStringCulture(cultureID, Convert.ToInt32(sDados[0]), sDados[2], sDados[3]))
