@@ -306,6 +306,33 @@ namespace JalvaTec.Tests
             }
         }
 
+        [Fact]
+        public void BuildSatelliteAssemblies_ResGenMissingThrowsAndResGenPresentWritesTheResources()
+        {
+            ResourcesCultureManager manager = new ResourcesCultureManager(new MemoryStore(), 1, "JalvaTec.Core");
+            string currentDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _dir;
+            try
+            {
+                Assert.Throws<Exception>(() => manager.BuildSatelliteAssemblies(_dir, new CultureInfo("en-US")));
+                Assert.False(File.Exists(Path.Combine(_dir, "Strings.en-US.resources")));
+
+                // Mono's resgen.exe in the ResGen folder of the working directory, where the manager looks.
+                Directory.CreateDirectory(Path.Combine(_dir, "ResGen"));
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "resgen.exe"), Path.Combine(_dir, "ResGen", "ResGen.exe"));
+                manager.BuildSatelliteAssemblies(_dir, new CultureInfo("en-US"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = currentDirectory;
+            }
+            using (System.Resources.ResourceReader reader = new System.Resources.ResourceReader(Path.Combine(_dir, "Strings.en-US.resources")))
+            {
+                Assert.Contains(reader.Cast<System.Collections.DictionaryEntry>(), entry => (string)entry.Key == "Hello" && (string)entry.Value == "Hello; world");
+            }
+            Assert.False(File.Exists(Path.Combine(_dir, "Strings.en-US.txt")));
+        }
+
         private static Dictionary<string, string> ReadStrings(string path)
         {
             Dictionary<string, string> strings = new Dictionary<string, string>();

@@ -622,8 +622,7 @@ namespace JalvaTec.Core.Globalization.Manager
                         // ResGen reads the .txt written just above, so the text file must be
                         // complete and closed first.
                         this.BuildResourcesResourceFile(directoryPath, fileText, string.Empty);
-                        // The temporary .txt is deleted even if ResGen failed, because its errors
-                        // are swallowed.
+                        // A ResGen failure throws before the temporary .txt is deleted.
                         this.DeleteFileTemporary(directoryPath, fileText);
                     }
 
@@ -853,17 +852,23 @@ namespace JalvaTec.Core.Globalization.Manager
             try
             {
                 // ResGen is looked up under the process's current directory, not the application
-                // folder. If it is missing, the exception is swallowed and no .resources file is
-                // produced.
-                string command = System.IO.Directory.GetCurrentDirectory() + "\\ResGen\\ResGen.exe ";
+                // folder. If it is missing or fails, no .resources file is produced and the build
+                // throws.
+                string command = System.IO.Directory.GetCurrentDirectory() + "\\ResGen\\ResGen.exe";
                 this.OnPregressStatus("Cultura: " + cultureName + " | Criando arquivo de recurso (ResGen.exe)");
                 ProcessStartInfo start = new ProcessStartInfo(command, "\"" + directoryPath + "\\" + fileText + cultureName  + ".txt\" \"" + directoryPath + "\\" + fileText + cultureName + ".resources\"");
                 start.UseShellExecute = false;
                 // This waits for ResGen so that the .txt is not deleted while it is still being
                 // read.
-                Process.Start(start).WaitForExit();
+                Process resGen = Process.Start(start);
+                resGen.WaitForExit();
+                if (resGen.ExitCode != 0)
+                    throw new Exception("ResGen.exe terminou com o código " + resGen.ExitCode + ".");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                throw new Exception("Não foi possível criar o arquivo de recurso com o ResGen.exe: " + ex.Message, ex);
+            }
         }
 
         /// <summary>
