@@ -79,7 +79,7 @@ namespace JalvaTec.Core.Globalization.Manager
 										// key in the change set.
 										if (updatedResourceID != -1)
 										{
-												changes.Resources.Select("ResourceKey = '" + cRow.ResourcesRow.ResourceKey + "'")[0]["ResourceID"] = updatedResourceID;
+												changes.Resources.Select("ResourceKey = '" + cRow.ResourcesRow.ResourceKey.Replace("'", "''") + "'")[0]["ResourceID"] = updatedResourceID;
 										}
 										else if (cRow.RowState == DataRowState.Modified)
 										{
@@ -133,7 +133,7 @@ namespace JalvaTec.Core.Globalization.Manager
 
 										if (updatedResourceID != -1)
 										{
-												changes.Resources.Select("ResourceKey = '" + sRow.ResourcesRow.ResourceKey + "'")[0]["ResourceID"] = updatedResourceID;
+												changes.Resources.Select("ResourceKey = '" + sRow.ResourcesRow.ResourceKey.Replace("'", "''") + "'")[0]["ResourceID"] = updatedResourceID;
 										}
 										else if (sRow.RowState == DataRowState.Modified)
 										{
@@ -178,7 +178,7 @@ namespace JalvaTec.Core.Globalization.Manager
 
 										if (updatedResourceID != -1)
 										{
-												changes.Resources.Select("ResourceKey = '" + eRow.ResourcesRow.ResourceKey + "'")[0]["ResourceID"] = updatedResourceID;
+												changes.Resources.Select("ResourceKey = '" + eRow.ResourcesRow.ResourceKey.Replace("'", "''") + "'")[0]["ResourceID"] = updatedResourceID;
 										}
 										else if (eRow.RowState == DataRowState.Modified)
 										{
