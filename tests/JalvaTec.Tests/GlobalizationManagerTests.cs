@@ -180,6 +180,37 @@ namespace JalvaTec.Tests
             }
         }
 
+        [Fact]
+        public void DBStore_UpdateResourcesThatFail_KeepsTheEditsAndTheNewTranslationPending()
+        {
+            ResourcesCultureDataset resources = Culture("en-US");
+            resources.ResourceCultureString.FindByResourceID(1).StringText = "Hi";
+            resources.ResourceCultureString.Rows.Add(4, "Bye");
+            // Each row the store cannot write shows a message box: count and close them.
+            int messages = 0;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    {
+                        messages++;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                // No server listens there: every database call fails.
+                using (DBGlobalizationStore store = new DBGlobalizationStore(DataBaseProviders.SQLServer, "Data Source=127.0.0.1;Initial Catalog=JalvaTec;Connect Timeout=1"))
+                {
+                    store.UpdateResources(resources, new CultureInfo("en-US"), 1, "1");
+                }
+            }
+
+            Assert.Equal(2, messages);
+            Assert.Equal(DataRowState.Modified, resources.ResourceCultureString.FindByResourceID(1).RowState);
+            Assert.Equal(DataRowState.Added, resources.ResourceCultureString.FindByResourceID(4).RowState);
+        }
+
         [Theory]
         [InlineData("Hello", "en-US", "Hello; world")]
         [InlineData("Client", "en-US", "Client")]

@@ -51,6 +51,8 @@ namespace JalvaTec.Core.Globalization.Manager
 						// dataset.
 						ResourcesCultureDataset changes = (ResourcesCultureDataset)resources.GetChanges();
 						string message = string.Empty;
+						// ResourceIDs of the rows that could not be saved: they stay pending below.
+						List<int> failedResourceIDs = new List<int>();
 
 						// Null when nothing was added, changed or deleted: there is nothing to save.
 						if (changes == null)
@@ -92,10 +94,9 @@ namespace JalvaTec.Core.Globalization.Manager
 										}
 
 										// Culture text is written when the child row itself was
-										// modified, or when its parent resource was just inserted.
-										// An Added child whose parent was not Added skips this
-										// write.
-										if (cRow.RowState == DataRowState.Modified || updatedResourceID != -1)
+										// added or modified, or when its parent resource was just
+										// inserted.
+										if (cRow.RowState == DataRowState.Modified || cRow.RowState == DataRowState.Added || updatedResourceID != -1)
 										{
 
 												DataBaseParameters param = new DataBaseParameters( this._dbProvider );
@@ -112,6 +113,7 @@ namespace JalvaTec.Core.Globalization.Manager
 								}
 								catch (Exception e)
 								{
+										failedResourceIDs.Add(cRow.ResourcesRow.ResourceID);
 										MessageBox.Show(e.Message, "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								}
 						}
@@ -145,7 +147,7 @@ namespace JalvaTec.Core.Globalization.Manager
 												DataBaseHelper.ExecuteNonQuery( this._dbProvider, "proc_Resources_NamespaceUpdate", param );
 										}
 
-										if (sRow.RowState == DataRowState.Modified || updatedResourceID != -1)
+										if (sRow.RowState == DataRowState.Modified || sRow.RowState == DataRowState.Added || updatedResourceID != -1)
 										{
 												DataBaseParameters param = new DataBaseParameters( this._dbProvider );
 												param.Add( "ResourceID", sRow.ResourceID );
@@ -157,6 +159,7 @@ namespace JalvaTec.Core.Globalization.Manager
 								}
 								catch (Exception e)
 								{
+										failedResourceIDs.Add(sRow.ResourcesRow.ResourceID);
 										MessageBox.Show(e.Message, "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								}
 						}
@@ -189,7 +192,7 @@ namespace JalvaTec.Core.Globalization.Manager
 
 												DataBaseHelper.ExecuteNonQuery( this._dbProvider, "proc_Resources_NamespaceUpdate", param );
 										}
-										if (eRow.RowState == DataRowState.Modified || updatedResourceID != -1)
+										if (eRow.RowState == DataRowState.Modified || eRow.RowState == DataRowState.Added || updatedResourceID != -1)
 										{
 												DataBaseParameters param = new DataBaseParameters( this._dbProvider );
 												param.Add( "ResourceID", eRow.ResourceID );
@@ -205,13 +208,23 @@ namespace JalvaTec.Core.Globalization.Manager
 								}
 								catch (Exception e)
 								{
+										failedResourceIDs.Add(eRow.ResourcesRow.ResourceID);
 										MessageBox.Show(e.Message, "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								}
 						}
 
-						// All rows of the original dataset are marked unchanged here, including
-						// rows whose save failed above. A following save will not send them again.
-						resources.AcceptChanges();
+						// The rows of the original dataset are marked unchanged here, except those
+						// whose save failed above: a following save sends them again.
+						foreach (DataTable table in resources.Tables)
+						{
+								foreach (DataRow row in table.Select(null, null, DataViewRowState.Added | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted))
+								{
+										if (!failedResourceIDs.Contains((int)row["ResourceID", row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current]))
+										{
+												row.AcceptChanges();
+										}
+								}
+						}
 				}
 
 				/// <summary>
