@@ -36,7 +36,7 @@ namespace JalvaTec.Core.Globalization.Manager
         private IGlobalizationStore _globalizationStore;
         private int _namespaceID;
         private string _namespaceName;
-        private ListDictionary _resourcesCultures = new ListDictionary();
+        private ListDictionary _resourcesCultures = new ListDictionary(StringComparer.OrdinalIgnoreCase);
 
         #endregion
 
@@ -185,8 +185,8 @@ namespace JalvaTec.Core.Globalization.Manager
         {
             get
             {
-                // The key is the string exactly as passed, while loading uses a CultureInfo. A
-                // differently cased name is stored as a separate entry.
+                // The key is the string as passed, while loading uses a CultureInfo. Names are
+                // compared without case, so "en-us" finds the "en-US" entry.
                 if (!_resourcesCultures.Contains(cultureName))
                 {
                     LoadTranslateCulture(new CultureInfo(cultureName));
