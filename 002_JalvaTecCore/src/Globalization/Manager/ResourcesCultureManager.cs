@@ -1382,7 +1382,7 @@ namespace JalvaTec.Core.Globalization.Manager
                     foreach (ResourcesCultureDataset.ResourceCultureStringRow rowString in resources.ResourceCultureString.Rows)
                     {
                         // Escreve string na planilha
-                        wrt.AddResource(rowString.ResourcesRow.ResourceKey, rowString.StringText.Replace("\\", "\\\\"));
+                        wrt.AddResource(rowString.ResourcesRow.ResourceKey, rowString.StringText);
 
                         this.OnPregressStatus("Cultura: " + cultureName + " | Incluindo Recurso de String em arquivo texto: " + rowString.ResourcesRow.ResourceKey);
                     }
