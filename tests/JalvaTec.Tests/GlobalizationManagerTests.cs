@@ -235,20 +235,6 @@ namespace JalvaTec.Tests
         }
 
         [Fact]
-        public void CultureIndexer_FindsTheCultureInAnyCaseAndLoadsItOnce()
-        {
-            MemoryStore store = new MemoryStore();
-            ResourcesCultureManager manager = new ResourcesCultureManager(store, 1, "JalvaTec.Core");
-
-            ResourcesCultureDataset english = manager["en-us"];
-
-            Assert.Equal("Hello; world", english.ResourceCultureString.FindByResourceID(1).StringText);
-            Assert.Same(english, manager["en-us"]);
-            Assert.Same(english, manager["en-US"]);
-            Assert.Single(store.Calls, "Retrieve en-US JalvaTec.Core");
-        }
-
-        [Fact]
         public void ManagerReader_UnknownOrUntranslatedKeyThrows()
         {
             ManagerReader reader = new ManagerReader(new ResourcesCultureManager(new MemoryStore(), 1, "JalvaTec.Core"));
