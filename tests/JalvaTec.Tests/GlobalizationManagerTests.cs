@@ -188,29 +188,23 @@ namespace JalvaTec.Tests
             resources.ResourceCultureString.Rows.Add(4, "Bye");
             // Each row the store cannot write shows a message box: count and close them.
             int messages = 0;
-            // On a thread of its own: a quit message another test left in a queue ends no box early.
-            System.Threading.Thread ui = new System.Threading.Thread(() =>
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
             {
-                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+                timer.Tick += (sender, e) =>
                 {
-                    timer.Tick += (sender, e) =>
+                    foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
                     {
-                        foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
-                        {
-                            messages++;
-                            box.Close();
-                        }
-                    };
-                    timer.Start();
-                    // No server listens there: every database call fails.
-                    using (DBGlobalizationStore store = new DBGlobalizationStore(DataBaseProviders.SQLServer, "Data Source=127.0.0.1;Initial Catalog=JalvaTec;Connect Timeout=1"))
-                    {
-                        store.UpdateResources(resources, new CultureInfo("en-US"), 1, "1");
+                        messages++;
+                        box.Close();
                     }
+                };
+                timer.Start();
+                // No server listens there: every database call fails.
+                using (DBGlobalizationStore store = new DBGlobalizationStore(DataBaseProviders.SQLServer, "Data Source=127.0.0.1;Initial Catalog=JalvaTec;Connect Timeout=1"))
+                {
+                    store.UpdateResources(resources, new CultureInfo("en-US"), 1, "1");
                 }
-            });
-            ui.Start();
-            ui.Join();
+            }
 
             Assert.Equal(2, messages);
             Assert.Equal(DataRowState.Modified, resources.ResourceCultureString.FindByResourceID(1).RowState);
