@@ -183,7 +183,7 @@ namespace JalvaTec.Tests
             }
         }
 
-        /// <summary>002_JalvaTecCore/WebSite served as its README says: fastcgi-mono-server4 on 127.0.0.1:18401 behind nginx
+        /// <summary>JalvaTec.Core/WebSite served as its README says: fastcgi-mono-server4 on 127.0.0.1:18401 behind nginx
         /// on 127.0.0.1:18400 (nginx.conf of the site), from a copy whose bin/ holds the built JalvaTec.Core.dll.</summary>
         [Fact]
         public void GlobalizationHttpModule_SetsCulturesFromBrowserCookieAndSession()
@@ -194,9 +194,9 @@ namespace JalvaTec.Tests
                 sandbox.Run("", isolated => isolated.Settings("pt-BR", "pt-BR"));
                 string site = Path.Combine(sandbox.Dir, "site"), bin = Path.Combine(site, "bin");
                 string source = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(source, "002_JalvaTecCore")))
+                while (!Directory.Exists(Path.Combine(source, "JalvaTec.Core")))
                     source = Path.GetDirectoryName(source.TrimEnd('/'));
-                CopyFolder(Path.Combine(source, "002_JalvaTecCore", "WebSite"), site);
+                CopyFolder(Path.Combine(source, "JalvaTec.Core", "WebSite"), site);
                 CopyFolder(Path.Combine(sandbox.Dir, "Resources"), Path.Combine(bin, "Resources"));
                 File.Copy(Path.Combine(sandbox.Dir, "JalvaTec.Core.dll"), Path.Combine(bin, "JalvaTec.Core.dll"), true);
 
