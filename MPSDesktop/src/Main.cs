@@ -431,17 +431,15 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
             if (tabCount == 1)
                 return;
 
-            TabControl tabControl = sender as TabControl;
-
             Point pt = e.Location;
             // Starts at 1 because the home tab has no close button.
             for (int i = 1; i < tabCount; i++)
             {
                 TabPage tp = chromeBrowserTabControl.TabPages[i];
 
-                Rectangle tr = this.chromeBrowserTabControl.GetTabRect(chromeBrowserTabControl.TabPages.IndexOf(tp));
+                Rectangle tr = this.chromeBrowserTabControl.GetTabRect(i);
 
-                width = this.chromeBrowserTabControl.GetTabRect(chromeBrowserTabControl.TabPages.IndexOf(tp)).Width - _imgHitArea.X;
+                width = tr.Width - _imgHitArea.X;
 
                 // The 14x14 hit box sits 14 pixels left of the tab's right edge and 4 below its
                 // top, e.g. a tab at X=100 with width 120 gives X 206 to 220.
@@ -465,24 +463,17 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
         {
             Image imgClose = new Bitmap(_closeImage);
 
-            Rectangle r = e.Bounds;
-            r = chromeBrowserTabControl.GetTabRect(e.Index);
+            Rectangle r = chromeBrowserTabControl.GetTabRect(e.Index);
             r.Offset(1, 1);
             
             SolidBrush s = new SolidBrush(Color.Black);
             
-            Font f = this.Font;
-            
-            string txt = chromeBrowserTabControl.TabPages[e.Index].Text;
-
-            Rectangle rec = e.Bounds;
-
-            e.Graphics.DrawString(txt, f, s, new PointF(r.X, r.Y));
+            e.Graphics.DrawString(chromeBrowserTabControl.TabPages[e.Index].Text, this.Font, s, new PointF(r.X, r.Y));
             
             // The close image is drawn on every tab except the home tab, matching the hit test in
             // the mouse-click handler.
             if(e.Index != 0)
-                e.Graphics.DrawImage(imgClose, new Point(r.X + (chromeBrowserTabControl.GetTabRect(e.Index).Width - _imageLocation.X), _imageLocation.Y));
+                e.Graphics.DrawImage(imgClose, new Point(r.X + (r.Width - _imageLocation.X), _imageLocation.Y));
 
             s.Dispose();
             imgClose.Dispose();
