@@ -26,7 +26,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
             InitializeComponent();
             _isFromSettingsMenu = isFromSettingsMenu;
             VerifySettingsOnInitialize();
-            ResourceHelperGetString();
+            SetLocalizedTexts();
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
         {
             InitializeComponent();
             VerifySettingsOnInitialize();
-            ResourceHelperGetString();
+            SetLocalizedTexts();
             InitializeWithAddressChecked(address, isError);
         }
 
@@ -52,7 +52,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
                 txtAnother.ForeColor = Color.Red;
         }
 
-        private void ResourceHelperGetString()
+        private void SetLocalizedTexts()
         {
             Text = ResourceHelper.GetString("GPVConfiguration");
             groupBoxMPSAddresses.Text = ResourceHelper.GetString("GPVMPSAddress");
@@ -62,16 +62,16 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            var checkbox = groupBoxMPSAddresses
+            var checkedButton = groupBoxMPSAddresses
                 .Controls
                 .OfType<RadioButton>()
                 .SingleOrDefault(r => r.Checked);
 
             // Preset buttons carry the address as their Text.
-            if (checkbox == rbtMpsAnother)
+            if (checkedButton == rbtMpsAnother)
                 _provider = txtAnother.Text;
             else
-                _provider = checkbox.Text;
+                _provider = checkedButton.Text;
 
             if (string.IsNullOrEmpty(_provider))
             {

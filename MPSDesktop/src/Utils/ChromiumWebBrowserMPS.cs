@@ -23,11 +23,11 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop.Utils
         /// The callback must be stored before CreateLifeSpanHandler, which subscribes it to pop-up
         /// requests.
         /// </summary>
-        public ChromiumWebBrowserMPS(string address, Action<string> OnPopUpRequest) : base(address)
+        public ChromiumWebBrowserMPS(string address, Action<string> onPopUpRequest) : base(address)
         {
-            this.OnPopUpRequest = OnPopUpRequest;
+            OnPopUpRequest = onPopUpRequest;
             CreateLifeSpanHandler();
-            CreateRequestHandlerEvent();
+            CreateRequestHandler();
             CreateJsDialogHandler();
         }
 
@@ -43,12 +43,11 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop.Utils
             });
         }
 
-        public void CreateRequestHandlerEvent()
+        public void CreateRequestHandler()
         {
             this.InvokeThreadIfRequired(() =>
             {
-                var requestHandler = new RequestHandler();
-                RequestHandler = requestHandler;
+                RequestHandler = new RequestHandler();
             });
         }
 
@@ -56,8 +55,7 @@ namespace JalvaTec.tormeTro.Server.Tool.MPSDesktop.Utils
         {
             this.InvokeThreadIfRequired(() =>
             {
-                var jsDialogHandler = new JsDialogHandler();
-                JsDialogHandler = jsDialogHandler;
+                JsDialogHandler = new JsDialogHandler();
             });
         }
 
