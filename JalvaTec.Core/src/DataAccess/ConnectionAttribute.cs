@@ -107,7 +107,7 @@ namespace JalvaTec.Core.DataAccess
             {
                 // An empty port makes GetConnectionString leave the ",port" suffix off Data
                 // Source.
-                _serverPort = Convert.ToString(string.Empty);
+                _serverPort = string.Empty;
                 _providerType = (DataBaseProviders)Convert.ToInt32(ca[4]);
             }
         }
