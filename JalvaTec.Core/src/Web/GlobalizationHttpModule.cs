@@ -96,7 +96,6 @@ namespace JalvaTec.Core.Web
                 // Recupera as configurações do cookie, caso null recupera do browser a localização
                 if (_localizePage.Request.Cookies["JalvaTec.Core.Globalization"] != null)
                 {
-                    HttpCookie cookie = _localizePage.Request.Cookies["JalvaTec.Core.Globalization"];
                     regionalFormats = GlobalizationCookie.GetRegionalFormats(_localizePage);
                     localizeLanguage = GlobalizationCookie.GetLocalizeLanguage(_localizePage);
                 }
