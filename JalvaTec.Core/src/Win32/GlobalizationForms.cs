@@ -13,7 +13,7 @@ namespace JalvaTec.Core.Win32
         {
             ResourceReader resReader = ResourceHelper.ResourceReader;
 
-            LocalizeControl((Control)formLocate, resReader);
+            LocalizeControl(formLocate, resReader);
             RecursiveControls(formLocate.Controls, resReader);
 
             if (formLocate.Menu != null)
