@@ -50,7 +50,6 @@ namespace JalvaTec.Core.Globalization.Manager
 						// and deleted rows. Edits made to it below do not reach the caller's
 						// dataset.
 						ResourcesCultureDataset changes = (ResourcesCultureDataset)resources.GetChanges();
-						string message = string.Empty;
 						// ResourceIDs of the rows that could not be saved: they stay pending below.
 						List<int> failedResourceIDs = new List<int>();
 
