@@ -224,8 +224,8 @@ namespace JalvaTec.Core.Globalization.Manager
             {
                 //  ResourceType;Culture:en-US
                 string[] dataHeader = srDados.ReadLine().Split(";".ToCharArray());
-                culture = dataHeader[1].ToString().Replace("Culture:", "");
-                switch (dataHeader[0].ToString().Replace("ResourceType:","").ToLower())
+                culture = dataHeader[1].Replace("Culture:", "");
+                switch (dataHeader[0].Replace("ResourceType:","").ToLower())
                 {
                     case "concept":
                         resourceType = ResourceType.ResourceConcept;
@@ -400,7 +400,7 @@ namespace JalvaTec.Core.Globalization.Manager
             {
                 // The match is exact and case-sensitive on the culture name. "en-us" does not
                 // match "en-US" and raises "Cultura inexistente.".
-                if (currentCulture.Name.ToString() == cultureInfo)
+                if (currentCulture.Name == cultureInfo)
                 {
                     cultureInfoExport = currentCulture;
                     break;
@@ -1011,7 +1011,7 @@ namespace JalvaTec.Core.Globalization.Manager
             _maxKeySize += ".ShortNamePlural".Length;
 
             // A área de chaves é sempre de 2 bytes para cada caractere da maior chave, 2 de rodapé (vazios) e 8 bytes de inteiros, multiplicado pela quantidade de chaves.
-            _offKeyData = _offKeysArea + (int)(_maxKeySize * 2 + 2 + 8) * _totalKeys;
+            _offKeyData = _offKeysArea + (_maxKeySize * 2 + 2 + 8) * _totalKeys;
             
             // No arquivo binário o UNICODE gera 2 bytes por caractere. Isso faz com que UpperCase seja a segunda letra e não a primeira.
             // Para implementar esse conceito coloco um caractere nulo (00000000) antes do texto de cada chave. Dessa forma a busca pela chave é mais 
@@ -1101,8 +1101,7 @@ namespace JalvaTec.Core.Globalization.Manager
             // 2. region dados das chaves
             foreach (DataRow rowResource in this._dsResources.Tables[0].Rows)
             {
-                ResourceType rType = (ResourceType)Convert.ToInt32(rowResource["ResourceType"]);
-                switch (rType)
+                switch ((ResourceType)Convert.ToInt32(rowResource["ResourceType"]))
                 {
                     case ResourceType.ResourceConcept:
                         // The order of keys here (ShortName, Explanation, FullName,
@@ -1246,8 +1245,7 @@ namespace JalvaTec.Core.Globalization.Manager
                 // This second pass must visit the rows in the same order as the key pass. The
                 // offsets computed there assume the values are laid out back to back in this
                 // sequence.
-                ResourceType rType = (ResourceType)Convert.ToInt32(rowResource["ResourceType"]);
-                switch (rType)
+                switch ((ResourceType)Convert.ToInt32(rowResource["ResourceType"]))
                 {
                     case ResourceType.ResourceConcept:
                         // Gera os dados de recursos do tipo 'Conceito' no arquivo binário
