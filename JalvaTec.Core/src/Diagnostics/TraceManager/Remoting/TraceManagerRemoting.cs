@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
+using JalvaTec.Core.Diagnostics.TraceListeners;
 
 namespace JalvaTec.Core.Diagnostics.TraceManager.Remoting
 {
@@ -59,7 +60,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.Remoting
                 if (serverAddress.IndexOf(':') > 0)
                     servidorRemoto = "tcp://" + serverAddress + "/TraceProfilerURI";
                 else
-                    servidorRemoto = "tcp://" + serverAddress + ":" + 25010.ToString() + "/TraceProfilerURI";
+                    servidorRemoto = "tcp://" + serverAddress + ":" + RemotingTraceListener.DefaultPortListen.ToString() + "/TraceProfilerURI";
 
                 _remoteProfiler = (ITraceRemoting)Activator.GetObject(typeof(ITraceRemoting), servidorRemoto);
                 _connected = _remoteProfiler.TestConnection();
@@ -124,7 +125,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.Remoting
 
         public TraceRemotingServer()
         {
-            _portListen = 25010;
+            _portListen = RemotingTraceListener.DefaultPortListen;
         }
         private static object _sync = new Object();
 

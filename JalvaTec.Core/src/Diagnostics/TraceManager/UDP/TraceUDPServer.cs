@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Text;
 using JalvaTec.Core.Logs;
+using JalvaTec.Core.Diagnostics.TraceListeners;
 
 namespace JalvaTec.Core.Diagnostics.TraceManager.UDP
 {
@@ -71,7 +72,7 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.UDP
 
         public TraceUDPServer()
         {
-            _portListen = 25011;
+            _portListen = UDPTraceListener.DefaultPortHost;
         }
 
         public TraceUDPServer(int portListen)
