@@ -277,8 +277,7 @@ namespace JalvaTec.Core.Caching
             {
                 get
                 {
-                    CacheItem<TKey, TData> item = _rowsEnumerator.Current;
-                    return item;
+                    return _rowsEnumerator.Current;
                 }
             }
 
