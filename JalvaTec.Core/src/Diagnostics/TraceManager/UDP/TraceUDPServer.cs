@@ -32,7 +32,6 @@ namespace JalvaTec.Core.Diagnostics.TraceManager.UDP
         private static object _sync = new object();
 
         private System.Threading.Thread _threadListen;
-        private System.Threading.Thread _threadFlushNewRecords;
         private UdpClient _udpListen;
         #region :: Properties ::
         /// <summary>
