@@ -71,7 +71,7 @@ namespace JalvaTec.Core.Net.Protocols
             CredentialCache creds = new CredentialCache();
             // Credentials are registered only for the Basic scheme and only for this exact URL. An
             // empty user and password are still added.
-            creds.Add(new System.Uri(_url), "Basic", new NetworkCredential((string)_user, (string)_pass));
+            creds.Add(new System.Uri(_url), "Basic", new NetworkCredential(_user, _pass));
             myReq.Credentials = creds;
             HttpWebResponse OpResult;
             try

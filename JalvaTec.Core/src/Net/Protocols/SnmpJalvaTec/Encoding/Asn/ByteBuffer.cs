@@ -292,7 +292,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpJalvaTec.Encoding.Asn
             {
                 if (_buffer != null)
                 {
-                    foundpos = Memory.Search(_buffer, (int)_datasize, startposition, token);
+                    foundpos = Memory.Search(_buffer, _datasize, startposition, token);
                 }
             }
 
