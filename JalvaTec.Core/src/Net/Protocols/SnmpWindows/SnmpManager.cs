@@ -73,8 +73,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
         /// </summary>
         public static String ReadOID(String ip, String community, String oid)
         {
-            SnmpManager nfe = new SnmpManager();
-            return nfe.SNMPget(ip, community, oid).Replace("\0","");
+            return new SnmpManager().SNMPget(ip, community, oid).Replace("\0","");
         }
 
         /// <summary>
@@ -89,8 +88,7 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
             }
             else
             {
-                SnmpManager nfe = new SnmpManager();
-                return nfe.SNMPget(ip, community, oid);
+                return new SnmpManager().SNMPget(ip, community, oid);
             }
             
         }
