@@ -187,10 +187,8 @@ namespace JalvaTec.Core.Net.Protocols.SnmpWindows {
             // noSuchName
             if (errorStatus == 2)
             {
-                IntPtr intPr = IntPtr.Zero;
-                String val = Marshal.PtrToStringAnsi(intPr);	
                 SnmpUtilVarBindListFree(ref variableBindings);
-                throw new Exception("SnmpMgrRequest: variable does not exist " + val + "Valores de erro: " + GetLastError().ToString() + ", outro " + Marshal.GetLastWin32Error().ToString()); 
+                throw new Exception("SnmpMgrRequest: variable does not exist " + "Valores de erro: " + GetLastError().ToString() + ", outro " + Marshal.GetLastWin32Error().ToString()); 
             }
             else if (errorStatus > 0)
             {
