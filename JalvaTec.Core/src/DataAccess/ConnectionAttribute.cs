@@ -2,7 +2,7 @@ using System;
 
 namespace JalvaTec.Core.DataAccess
 {
-    /// <summary>Atributos de conex達o com a base de dados.</summary>
+    /// <summary>Atributos de conexão com a base de dados.</summary>
     public class ConnectionAttribute
     {
         #region Propriedades
@@ -36,7 +36,7 @@ namespace JalvaTec.Core.DataAccess
 
         private string _user;
 
-        /// <summary>Usu疵io no servidor.</summary>
+        /// <summary>Usuário no servidor.</summary>
         public string User
         {
             get { return _user; }
@@ -45,7 +45,7 @@ namespace JalvaTec.Core.DataAccess
 
         private string _password;
 
-        /// <summary>Senha do usu疵io no servidor.</summary>
+        /// <summary>Senha do usuário no servidor.</summary>
         public string Password
         {
             get { return _password; }
@@ -63,7 +63,7 @@ namespace JalvaTec.Core.DataAccess
 
         private string _options;
 
-        /// <summary>Op巫es adicionais da conex達o.</summary>
+        /// <summary>Opções adicionais da conexão.</summary>
         public string Options
         {
             get { return _options; }
@@ -74,16 +74,16 @@ namespace JalvaTec.Core.DataAccess
 
         #region Construtores
 
-        /// <summary>Cria atributos de conex達o vazios.</summary>
+        /// <summary>Cria atributos de conexão vazios.</summary>
         public ConnectionAttribute() {}
 
-        /// <summary>Cria atributos de conex達o a partir de uma string codificada contendo esses atributos codificado.</summary>
+        /// <summary>Cria atributos de conexão a partir de uma string codificada contendo esses atributos codificado.</summary>
         /// <param name="connectionAtribute">string codificada.</param>
         public ConnectionAttribute(string connectionAtribute) : this(connectionAtribute, false) { }
 
-        /// <summary>Cria atributos de conex達o a partir de uma string codificada contendo esses atributos codificado.</summary>
+        /// <summary>Cria atributos de conexão a partir de uma string codificada contendo esses atributos codificado.</summary>
         /// <param name="connectionAttribute">string codificada.</param>
-        /// <param name="aesCryptography">se true, utiliza AES Cryptography. Caso contr疵io, utiliza Security.Cryptography.</param>
+        /// <param name="aesCryptography">se true, utiliza AES Cryptography. Caso contrário, utiliza Security.Cryptography.</param>
         public ConnectionAttribute(string connectionAttribute, bool aesCryptography = false)
         {
             // Expected field order is encrypted password, user, catalog, server, optional port,
@@ -115,9 +115,9 @@ namespace JalvaTec.Core.DataAccess
         #endregion Construtores
 
         /// <summary>
-        /// M俸odo respons嫙el por implementar uma string de conex達o de acordo com os atributos da inst保cia.
+        /// Método responsável por implementar uma string de conexão de acordo com os atributos da instância.
         /// </summary>
-        /// <returns>string de conex達o.</returns>
+        /// <returns>string de conexão.</returns>
         public string GetConnectionString()
         {
             // A port is appended to the server after a comma, as SQL Server expects: server "srv"
@@ -134,8 +134,8 @@ namespace JalvaTec.Core.DataAccess
             return cs;
         }
 
-        /// <summary>Testa a string de conex達o com a base de dados.</summary>
-        /// <returns>true, caso consiga conectar, false, caso contr疵io.</returns>
+        /// <summary>Testa a string de conexão com a base de dados.</summary>
+        /// <returns>true, caso consiga conectar, false, caso contrário.</returns>
         public bool TestConnection()
         {
             bool connected;
